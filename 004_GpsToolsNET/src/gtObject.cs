@@ -1,0 +1,73 @@
+namespace GpsToolsNET
+{
+    /// <summary>
+    /// Reference-counted base. Close runs when the count returns to zero.
+    /// </summary>
+    class gtObject : gtError
+    {
+        
+        private int m_refcnt ;
+        private int m_handle ;
+        private gtCriticalSection m_cs ;
+        
+        public void AddRef()
+        {
+            Lock();
+            m_refcnt++ ;
+            Unlock();
+        }
+        
+        // if count is zero then close object and return 0 , else return current count
+        public int Release()
+        {
+            Lock();
+            m_refcnt-- ;
+            // Unlock comes before Close so that Close runs without this object's lock held.
+            if( m_refcnt == 0 )
+            {
+                Unlock();
+                Close();
+            }
+            else
+                Unlock();
+            return m_refcnt ;
+        }
+        
+        /// <summary>
+        /// Until this is called, m_cs is null and Lock and Unlock do nothing.
+        /// </summary>
+        public void MakeThreadSafe()
+        {
+            m_cs = new gtCriticalSection() ;
+        }
+
+        public void Lock()
+        {
+            if( m_cs != null )
+                m_cs.Lock() ;
+        }
+        
+        public void Unlock()
+        {
+            if( m_cs != null )
+                m_cs.Unlock();
+        }
+
+        // override to close on zero ref count
+        public virtual void Close()
+        {
+            
+        }
+
+        public int GetHandle()
+        {
+            return m_handle ;
+        }
+
+        public void SetHandle( int v )
+        {
+            m_handle = v ;
+        }
+
+	}
+} 
