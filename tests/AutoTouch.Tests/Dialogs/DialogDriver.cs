@@ -1,0 +1,119 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+using AutoTouchDLL;
+using Xunit;
+
+namespace AutoTouch.Tests.Dialogs
+{
+	/// <summary>
+	/// The dialogs' tests run one at a time, with blank arrow images in a temporary folder for
+	/// TouchListbox and KeyScreen to load. The image names are pointed there, as a skin would,
+	/// rather than changing the process-wide current folder under other collections' feet.
+	/// </summary>
+	[CollectionDefinition("Dialogs")]
+	public class DialogsCollection : ICollectionFixture<ArrowImagesFolder>
+	{
+	}
+
+	public class ArrowImagesFolder : IDisposable
+	{
+		private readonly string _up = ControllingForm.strFileUpArrow;
+		private readonly string _down = ControllingForm.strFileDownArrow;
+		private readonly string _folder = Path.Combine(Path.GetTempPath(), "dialogs-" + Guid.NewGuid().ToString("N"));
+
+		public ArrowImagesFolder()
+		{
+			Directory.CreateDirectory(_folder);
+			ControllingForm.strFileUpArrow = Blank(_up);
+			ControllingForm.strFileDownArrow = Blank(_down);
+		}
+
+		private string Blank(string name)
+		{
+			string path = Path.Combine(_folder, name);
+			using (Bitmap bitmap = new Bitmap(8, 8))
+				bitmap.Save(path, ImageFormat.Bmp);
+			return path;
+		}
+
+		public void Dispose()
+		{
+			ControllingForm.strFileUpArrow = _up;
+			ControllingForm.strFileDownArrow = _down;
+			Directory.Delete(_folder, true);
+		}
+	}
+
+	internal static class DialogDriver
+	{
+		/// <summary>
+		/// Shows the dialog modally and runs the steps once it is on screen. A dialog the steps
+		/// leave open is ended with Abort, so a broken dialog fails the test instead of hanging it.
+		/// </summary>
+		public static DialogResult Drive(Form form, Action steps)
+		{
+			Exception error = null;
+			form.Shown += delegate
+			{
+				form.BeginInvoke((MethodInvoker) delegate
+				{
+					try
+					{
+						steps();
+					}
+					catch (Exception e)
+					{
+						error = e;
+					}
+					if (form.DialogResult == DialogResult.None)
+						form.DialogResult = DialogResult.Abort;
+				});
+			};
+			DialogResult result = form.ShowDialog();
+			if (error != null)
+				ExceptionDispatchInfo.Capture(error).Throw();
+			return result;
+		}
+
+		public static Button Key(Control root, string text)
+		{
+			foreach (Control child in root.Controls)
+			{
+				Button button = child as Button;
+				if (button != null && button.Text == text)
+					return button;
+				button = Key(child, text);
+				if (button != null)
+					return button;
+			}
+			return null;
+		}
+
+		/// <summary>Clicks the buttons with these texts, as a finger would.</summary>
+		public static void Press(Control root, params string[] texts)
+		{
+			foreach (string text in texts)
+			{
+				Button button = Key(root, text);
+				Assert.True(button != null, "no button " + text);
+				button.PerformClick();
+			}
+		}
+
+		public static Control Named(Control root, string name)
+		{
+			return root.Controls.Find(name, true)[0];
+		}
+
+		/// <summary>Raises a protected Control event method, such as OnClick or OnMouseUp.</summary>
+		public static void Raise(Control control, string method, EventArgs e)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+		}
+	}
+}
