@@ -446,10 +446,10 @@ namespace AutoTouchDLL
 			labelNowPlayingArtist.Text = _IWMPMedia3.getItemInfo("Author");
 			string strPath = _IWMPMedia3.getItemInfo("SourceURL");
 			// Cuts SourceURL back to its folder so cover art is looked up as Folder.jpg beside the
-			// track; a path with no backslash gives LastIndexOf -1, and Substring then throws
+			// track; a path with no platform separator gives LastIndexOf -1, and Substring then throws
 			// before the try block below is reached.
-			strPath = strPath.Substring(0, strPath.LastIndexOf('\\'));
-			string strImagePath = strPath + @"\Folder.jpg";
+			strPath = strPath.Substring(0, strPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+			string strImagePath = strPath + System.IO.Path.DirectorySeparatorChar + "Folder.jpg";
 			string strPicture = "";
 
 			// get the WM/Picture enum for this file, if it exists
