@@ -63,7 +63,10 @@ namespace AutoTouchDLL
 
 		static private void ShowScreen()
 		{
-			_splash = new SplashScreen();
+			SplashScreen splash = new SplashScreen();
+			// Reading Handle makes the window before other threads can see the form and Invoke on it.
+			IntPtr handle = splash.Handle;
+			_splash = splash;
 			// Blocks this thread until the splash form closes.
 			System.Windows.Forms.Application.Run(_splash);
 		}
