@@ -68,6 +68,50 @@ namespace GpsToolsNET
 		private gtEvent m_satellites_event;
 		private gtEvent m_quality_event;
 	
+		/// <summary>
+		/// Port 0 and baud 0 (auto-detect), port closed, events on, not all events generic, and the
+		/// datum that NMEA gives, WGS 84.
+		/// </summary>
+		public gtEngine()
+		{
+			MakeThreadSafe();
+			m_pNmeaSerial = new gtNmeaSerial();
+			m_pNmeaParser = new gtNmeaParser();
+			m_license_valid = false;
+			m_all_events_generic = false;
+			m_datum_inx = gtDatumCalc.DATUM_WGS84;
+			m_port_enabled = 0;
+			m_com_port = 0;
+			m_baud_rate = 0;
+			m_expected_fix_type = 0;
+			m_no_events = false;
+		}
+		/// <summary>
+		/// Ends the serial thread if it runs and frees the serial layer, the parser and every
+		/// value held.
+		/// </summary>
+		public override void __dtor()
+		{
+			if (m_port_enabled != 0)
+			{
+				m_end_threads();
+				m_port_enabled = 0;
+			};
+			if (m_pNmeaSerial != null)
+				if (m_pNmeaSerial.Release() == 0)
+					m_pNmeaSerial.__dtor();
+			m_pNmeaSerial = null;
+			if (m_pNmeaParser != null)
+				if (m_pNmeaParser.Release() == 0)
+					m_pNmeaParser.__dtor();
+			m_pNmeaParser = null;
+			if (m_pBuildSatellites != null)
+				if (m_pBuildSatellites.Release() == 0)
+					m_pBuildSatellites.__dtor();
+			m_pBuildSatellites = null;
+			m_release_buffered_objects();
+		}
+	
 		//--- public functions --
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public unsafe bool Parse(gtString str)

@@ -9,5 +9,15 @@ namespace GpsToolsNET {
 		public License() {
 			m_pLicense = new gtLicense();
 		}	// License
+
+		/// <summary>
+		/// Hands the key on without throwing; a refused key surfaces as the licence error where
+		/// the engine or a position checks the licence.
+		/// </summary>
+		public string LicenseKey {
+			set {
+				m_pLicense.LicenseKey(value);
+			}
+		}	// LicenseKey
 	}
 }

@@ -9,6 +9,55 @@ using System.Runtime.InteropServices;
     class Module {
 
         /// <summary>
+        /// Error texts handed out as sbyte*: each is copied once into unmanaged memory as
+        /// NUL-terminated ASCII and never freed, so the pointer stays valid for the process.
+        /// </summary>
+        public static unsafe readonly sbyte* ERRMSG_INVALID_ARGUMENT = m_errmsg("Invalid argument");
+        public static unsafe readonly sbyte* ERRMSG_INVALID_LATITUDE = m_errmsg("Invalid latitude");
+        public static unsafe readonly sbyte* ERRMSG_DEGREES_BETWEEN_0_AND_90 = m_errmsg("Degrees must be between 0 and 90");
+        public static unsafe readonly sbyte* ERRMSG_INVALID_ZONE = m_errmsg("Invalid zone");
+        public static unsafe readonly sbyte* ERRMSG_GRID_DOES_NOT_SUPPORT_ZONES = m_errmsg("Grid does not support zones");
+        public static unsafe readonly sbyte* ERRMSG_UNKNOWN_DATUM = m_errmsg("Unknown datum");
+        public static unsafe readonly sbyte* ERRMSG_UNKNOWN_GRID = m_errmsg("Unknown grid");
+        public static unsafe readonly sbyte* ERRMSG_UNKNOWN_BAUDRATE = m_errmsg("Unknown baud rate");
+        public static unsafe readonly sbyte* ERRMSG_OUT_OF_BOUNDS = m_errmsg("Index out of bounds");
+        public static unsafe readonly sbyte* ERRMSG_PORT_CANNOT_BE_ENABLED = m_errmsg("Not allowed while the port is enabled");
+        public static unsafe readonly sbyte* ERRMSG_PORT_MUST_BE_ENABLED = m_errmsg("The port must be enabled");
+        public static unsafe readonly sbyte* ERRMSG_AUTODETECT_MODE_NOT_ALLOWED = m_errmsg("Not allowed in auto-detect mode");
+        public static unsafe readonly sbyte* ERRMSG_NOEVENT_NOT_SET = m_errmsg("NoEvents must be set");
+        public static unsafe readonly sbyte* ERRMSG_FAILED_TO_END_SERIAL_THREAD = m_errmsg("Failed to end the serial thread");
+        public static unsafe readonly sbyte* ERRMSG_INVALID_LICENSE_KEY = m_errmsg("Invalid license key");
+
+        private static unsafe sbyte* m_errmsg(string text)
+        {
+            sbyte* p = (sbyte*) @new((uint) text.Length + 1);
+            for (int i = 0; i < text.Length; i++)
+                p[i] = (sbyte) text[i];
+            p[text.Length] = 0;
+            return p;
+        }
+
+        /// <summary>
+        /// Last handle given out by gtHandle.CreateNewHandle.
+        /// </summary>
+        public static int dh = 0;
+
+        /// <summary>
+        /// Raw buffers of size bytes from the unmanaged heap, for the C++ new and delete; delete of
+        /// null does nothing.
+        /// </summary>
+        public static unsafe void* @new(uint size)
+        {
+            return (void*) Marshal.AllocHGlobal((int) size);
+        }
+
+        public static unsafe void delete(void* p)
+        {
+            if (p != null)
+                Marshal.FreeHGlobal((IntPtr) p);
+        }
+
+        /// <summary>
         /// Handles are passed as int on both platforms. CharSet.Auto marshals the file name as
         /// Unicode on NT-based Windows and on CE.
         /// </summary>
@@ -180,4 +229,40 @@ using System.Runtime.InteropServices;
             return Math.Log(a);
         }
 
+    }
+
+    /// <summary>
+    /// Win32 DCB (28 bytes): the settings of a serial port. Flags holds the bit fields, from bit 0:
+    /// fBinary, fParity, fOutxCtsFlow, fOutxDsrFlow, fDtrControl (2 bits), fDsrSensitivity,
+    /// fTXContinueOnXoff, fOutX, fInX, fErrorChar, fNull, fRtsControl (2 bits), fAbortOnError.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct DCB {
+        public uint DCBlength;
+        public uint BaudRate;
+        public uint Flags;
+        public ushort wReserved;
+        public ushort XonLim;
+        public ushort XoffLim;
+        public byte ByteSize;
+        public byte Parity;
+        public byte StopBits;
+        public sbyte XonChar;
+        public sbyte XoffChar;
+        public sbyte ErrorChar;
+        public sbyte EofChar;
+        public sbyte EvtChar;
+        public ushort wReserved1;
+    }
+
+    /// <summary>
+    /// Win32 COMMTIMEOUTS, in milliseconds; 0 leaves a timeout unused.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct COMMTIMEOUTS {
+        public uint ReadIntervalTimeout;
+        public uint ReadTotalTimeoutMultiplier;
+        public uint ReadTotalTimeoutConstant;
+        public uint WriteTotalTimeoutMultiplier;
+        public uint WriteTotalTimeoutConstant;
     }

@@ -3,6 +3,13 @@ using System.Runtime.InteropServices;
 
 namespace GpsToolsNET {
 	internal class gtSatellite : gtObject {
+		public gtSatellite(Int16 id, Int16 elevation, Int16 azimuth, Int16 snr) {
+			m_ID = id;
+			m_Elevation = elevation;
+			m_Azimuth = azimuth;
+			m_SNR = snr;
+		}	// gtSatellite
+
 		// -------------------------
 		// General functions
 		// -------------------------
@@ -38,6 +45,28 @@ namespace GpsToolsNET {
 	}	// gtSatellite
 
 	internal class gtSatellites : gtObject {
+		/// <summary>
+		/// An empty list of up to 12 satellites, waiting for GSV message 1.
+		/// </summary>
+		public gtSatellites() {
+			m_id = new Int16[12];
+			m_azimuth = new Int16[12];
+			m_snr = new Int16[12];
+			m_elevation = new Int16[12];
+			m_cleanup();
+		}	// gtSatellites
+
+		public gtSatellites(gtSatellites satellites) {
+			m_id = (Int16[]) satellites.m_id.Clone();
+			m_azimuth = (Int16[]) satellites.m_azimuth.Clone();
+			m_snr = (Int16[]) satellites.m_snr.Clone();
+			m_elevation = (Int16[]) satellites.m_elevation.Clone();
+			m_next_message = satellites.m_next_message;
+			m_satellite_inx = satellites.m_satellite_inx;
+			m_sat_count = satellites.m_sat_count;
+			m_built = satellites.m_built;
+		}	// gtSatellites
+
 		// -------------------------
 		// General functions
 		// -------------------------

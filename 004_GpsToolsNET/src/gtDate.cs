@@ -12,6 +12,18 @@ namespace GpsToolsNET
         public short MilliSecond ;
         
         /// <summary>
+        /// From the NMEA time field (hhmmss.sss) and date field (ddmmyy); either may be null or empty.
+        /// </summary>
+        public gtDate( gtString timeStr , gtString dateStr )
+        {
+            m_set_time( timeStr );
+            // An empty date field counts as no date, as year 2000 with day 0 is no date at all.
+            if ( dateStr != null && dateStr.Len() == 0 )
+                dateStr = null ;
+            m_set_date( dateStr );
+        }
+
+        /// <summary>
         /// NMEA time hhmmss.sss. For example, 123519.25 gives 12:35:19 and 250 ms. A null string
         /// gives midnight.
         /// </summary>

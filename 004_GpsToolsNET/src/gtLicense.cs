@@ -78,6 +78,47 @@ namespace GpsToolsNET {
 			return number;
 		}
 
+		/// <summary>
+		/// With a key: the key's own rule sets the process-wide validity, which is returned. With
+		/// null: the stored validity. Either way false also sets the licence error.
+		/// A key is 16 letters or digits; shifted back by m_de_char with a chiffer that depends on
+		/// the position, each must become a digit; the digits read as three 4-digit numbers and
+		/// two 2-digit check numbers, which must match the sums below.
+		/// </summary>
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public unsafe bool LicenseKey(string key) {
+			m_clear_err();
+
+			if (key != null) {
+				bool valid = key.Length == 16;
+				sbyte[] digits = new sbyte[16];
+				for (Int16 i = 0; valid && i < 16; i++) {
+					char c = key[i];
+					if (!(c >= '0' && c <= '9') && !(c >= 'A' && c <= 'Z') && !(c >= 'a' && c <= 'z'))
+						valid = false;
+					else {
+						digits[i] = m_de_char((sbyte) c, (sbyte) ((i * 23 + 11) % 62));
+						if (digits[i] < '0' || digits[i] > '9')
+							valid = false;
+					}
+				}
+				if (valid) {
+					int a = m_array_to_short(digits, 0, 4);
+					int b = m_array_to_short(digits, 4, 4);
+					int c = m_array_to_short(digits, 8, 4);
+					int check0 = m_array_to_short(digits, 12, 2);
+					int check1 = m_array_to_short(digits, 14, 2);
+					valid = (a * 31 + b * 17 + c * 7 + 41) % 97 == check0
+						&& (a + b * 3 + c * 5 + check0 + 13) % 89 == check1;
+				}
+				m_license_key_valid = valid;
+			}
+
+			if (!m_license_key_valid)
+				m_set_err(10001, Module.ERRMSG_INVALID_LICENSE_KEY);
+			return m_license_key_valid;
+		}	// LicenseKey
+
 		static gtLicense() { }
 		
 		// Private stuff

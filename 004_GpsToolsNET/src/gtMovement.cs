@@ -3,6 +3,49 @@ using System.Runtime.InteropServices;
 
 namespace GpsToolsNET {
 	internal class gtMovement : gtObject {
+		/// <summary>
+		/// From RMC (valid with status 'A') or VTG (valid when it carries a speed and its mode is
+		/// not 'N'); speed in knots, heading in degrees true, magnetic variation east positive
+		/// (for VTG the true less the magnetic track). Other sentences give invalid movement.
+		/// </summary>
+		public gtMovement(gtNmeaSentence sentence) {
+			gtString speed;
+
+			switch (sentence.GetCmd()) {
+				case 1:
+					m_Valid = sentence.GetFieldChar(2) == 'A';
+					m_ground_speed = sentence.GetFieldDouble(7);
+					m_Heading = sentence.GetFieldDouble(8);
+					m_MagneticVariation = sentence.GetFieldDouble(10);
+					if (sentence.GetFieldChar(11) == 'W')
+						m_MagneticVariation = -m_MagneticVariation;
+					break;
+				case 6:
+					speed = sentence.GetField(5);
+					m_Valid = speed != null && speed.Len() > 0 && sentence.GetFieldChar(9) != 'N';
+					m_ground_speed = sentence.GetFieldDouble(5);
+					m_Heading = sentence.GetFieldDouble(1);
+					if (sentence.GetFieldChar(1) != 0 && sentence.GetFieldChar(3) != 0) {
+						m_MagneticVariation = m_Heading - sentence.GetFieldDouble(3);
+						if (m_MagneticVariation > 180)
+							m_MagneticVariation -= 360;
+						else if (m_MagneticVariation < -180)
+							m_MagneticVariation += 360;
+					}
+					break;
+				default:
+					m_Valid = false;
+					break;
+			}
+		}	// gtMovement
+
+		public gtMovement(gtMovement movement) {
+			m_ground_speed = movement.m_ground_speed;
+			m_Heading = movement.m_Heading;
+			m_MagneticVariation = movement.m_MagneticVariation;
+			m_Valid = movement.m_Valid;
+		}	// gtMovement
+
 		// -------------------------
 		// General functions
 		// -------------------------

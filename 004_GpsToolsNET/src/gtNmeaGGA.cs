@@ -6,6 +6,30 @@ namespace GpsToolsNET {
 	/// Stored GGA values; getters clear the error and return fields without checks.
 	/// </summary>
 	internal class gtNmeaGGA : gtObject {
+		/// <summary>
+		/// From a GGA sentence: time, position with altitude, fix quality (0 is no fix), satellites
+		/// in use and HDOP; the position is moved into datum datum_inx.
+		/// </summary>
+		public gtNmeaGGA(gtNmeaSentence sentence, Int16 datum_inx) {
+			m_UTC = sentence.GetFieldDouble(1);
+			m_pDate = new gtDate(sentence.GetField(1), null);
+			m_pPosition = new gtPosition(sentence.GetField(2), sentence.GetField(3),
+				sentence.GetField(4), sentence.GetField(5),
+				sentence.GetFieldDouble(9), sentence.GetFieldDouble(11), datum_inx);
+			m_Valid = sentence.GetFieldDouble(6) > 0;
+			m_SatellitesInView = (Int16) sentence.GetFieldDouble(7);
+			m_HDOP = sentence.GetFieldDouble(8);
+		}	// gtNmeaGGA
+
+		public override void __dtor() {
+			if (m_pPosition != null && m_pPosition.Release() == 0)
+				m_pPosition.__dtor();
+			m_pPosition = null;
+			if (m_pDate != null && m_pDate.Release() == 0)
+				m_pDate.__dtor();
+			m_pDate = null;
+		}	// __dtor
+
 		// -------------------------
 		// General functions
 		// -------------------------

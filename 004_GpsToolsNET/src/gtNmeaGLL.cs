@@ -5,6 +5,27 @@ namespace GpsToolsNET {
 	/// Stored GLL values, read through getters that clear the error.
 	/// </summary>
 	internal class gtNmeaGLL : gtObject {
+		/// <summary>
+		/// From a GLL sentence: position, time and status ('A' valid); the position is moved into
+		/// datum datum_inx.
+		/// </summary>
+		public gtNmeaGLL(gtNmeaSentence sentence, short datum_inx) {
+			m_pPosition = new gtPosition(sentence.GetField(1), sentence.GetField(2),
+				sentence.GetField(3), sentence.GetField(4), 0, 0, datum_inx);
+			m_UTC = sentence.GetFieldDouble(5);
+			m_pDate = new gtDate(sentence.GetField(5), null);
+			m_Valid = sentence.GetFieldChar(6) == 'A';
+		}	// gtNmeaGLL
+
+		public override void __dtor() {
+			if (m_pPosition != null && m_pPosition.Release() == 0)
+				m_pPosition.__dtor();
+			m_pPosition = null;
+			if (m_pDate != null && m_pDate.Release() == 0)
+				m_pDate.__dtor();
+			m_pDate = null;
+		}	// __dtor
+
 		// -------------------------
 		// General functions
 		// -------------------------

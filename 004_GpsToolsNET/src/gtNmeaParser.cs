@@ -6,6 +6,36 @@ namespace GpsToolsNET {
 	/// 512.
 	/// </summary>
 	internal class gtNmeaParser : gtObject {
+		public gtNmeaParser() {
+			m_buf = new sbyte[512];
+			m_buf_start = 0;
+			m_buf_end = 0;
+			m_sentence_start = 0;
+			m_sentence_end = 0;
+		}	// gtNmeaParser
+
+		/// <summary>
+		/// The sentence that the last successful Parse found, from '$' up to the checksum, without
+		/// CR LF; null when none was found.
+		/// </summary>
+		public gtNmeaSentence ReadSentence() {
+			m_clear_err();
+
+			if (m_sentence_start == m_sentence_end)
+				return null;
+
+			Int16 len = m_sentence_len();
+			char[] text = new char[len];
+			for (Int16 i = 0; i < len; i++)
+				text[i] = (char) (byte) m_buf[(m_sentence_start + i) % 512];
+
+			gtString str = new gtString(new string(text));
+			gtNmeaSentence sentence = new gtNmeaSentence(str);
+			if (str.Release() == 0)
+				str.__dtor();
+			return sentence;
+		}	// ReadSentence
+
 		public unsafe bool Parse() {
 			m_clear_err();
 

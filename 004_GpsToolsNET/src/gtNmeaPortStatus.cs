@@ -11,6 +11,17 @@ namespace GpsToolsNET
         private short m_protocol ;
         private bool m_rtcm ;
         
+        /// <summary>
+        /// protocol 1 is valid NMEA, 0 none.
+        /// </summary>
+        public gtComStatus( int baud_rate , short com_port , short protocol , bool rtcm )
+        {
+            m_baud_rate = baud_rate ;
+            m_com_port  = com_port ;
+            m_protocol  = protocol ;
+            m_rtcm      = rtcm ;
+        }
+
         public int GetBaudRate()
         {
             m_clear_err();
@@ -93,6 +104,12 @@ namespace GpsToolsNET
         internal ComStatus(gtComStatus ComStat) 
         {
             m_pComStatus  = ComStat ;
+        }
+
+        private unsafe void m_check_err()
+        {
+            if ( m_pComStatus.GetErrNum() != 0 )
+                throw new System.Exception( new string( m_pComStatus.GetErrDesc() ) );
         }
 
     }

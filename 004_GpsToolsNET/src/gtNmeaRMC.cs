@@ -6,6 +6,33 @@ namespace GpsToolsNET {
 	/// Stored RMC values; the speed conversion is the same as in gtMovement.
 	/// </summary>
 	internal class gtNmeaRMC : gtObject {
+		/// <summary>
+		/// From an RMC sentence: time and date, status ('A' valid), position, speed in knots,
+		/// heading and magnetic variation (west negative); the position is moved into datum
+		/// datum_inx.
+		/// </summary>
+		public gtNmeaRMC(gtNmeaSentence sentence, Int16 datum_inx) {
+			m_UTC = sentence.GetFieldDouble(1);
+			m_pDate = new gtDate(sentence.GetField(1), sentence.GetField(9));
+			m_Valid = sentence.GetFieldChar(2) == 'A';
+			m_pPosition = new gtPosition(sentence.GetField(3), sentence.GetField(4),
+				sentence.GetField(5), sentence.GetField(6), 0, 0, datum_inx);
+			m_ground_speed = sentence.GetFieldDouble(7);
+			m_Heading = sentence.GetFieldDouble(8);
+			m_MagneticVariation = sentence.GetFieldDouble(10);
+			if (sentence.GetFieldChar(11) == 'W')
+				m_MagneticVariation = -m_MagneticVariation;
+		}	// gtNmeaRMC
+
+		public override void __dtor() {
+			if (m_pPosition != null && m_pPosition.Release() == 0)
+				m_pPosition.__dtor();
+			m_pPosition = null;
+			if (m_pDate != null && m_pDate.Release() == 0)
+				m_pDate.__dtor();
+			m_pDate = null;
+		}	// __dtor
+
 		// -------------------------
 		// General functions
 		// -------------------------

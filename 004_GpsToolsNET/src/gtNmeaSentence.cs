@@ -10,6 +10,65 @@ namespace GpsToolsNET {
         private bool          m_fields_alloced ;
         private gtString      m_cmd_str;
 
+        /// <summary>
+        /// The sentence keeps its own reference to the text, from '$' up to the checksum.
+        /// </summary>
+        public gtNmeaSentence( gtString data )
+        {
+            m_init();
+            m_data = data ;
+            m_data.AddRef();
+        }
+
+        public override void __dtor()
+        {
+            m_cleanup();
+        }
+
+        /// <summary>
+        /// 1 RMC, 2 GLL, 3 GGA, 4 GSV, 5 GSA, 6 VTG, 0 for any other sentence or one too short to
+        /// name its type.
+        /// </summary>
+        public short GetCmd()
+        {
+            m_clear_err();
+            if ( m_data.Len() < 6 )
+                return 0 ;
+
+            switch ( GetCmdStr().NETGetString().ToUpperInvariant() )
+            {
+                case "RMC": return 1 ;
+                case "GLL": return 2 ;
+                case "GGA": return 3 ;
+                case "GSV": return 4 ;
+                case "GSA": return 5 ;
+                case "VTG": return 6 ;
+            }
+            return 0 ;
+        }
+
+        /// <summary>
+        /// Field inx as a number; an absent or empty field gives 0.
+        /// </summary>
+        public double GetFieldDouble( short inx )
+        {
+            gtString field = GetField( inx );
+            if ( field == null )
+                return 0 ;
+            return field.ToDouble();
+        }
+
+        /// <summary>
+        /// First character of field inx, 0 for an absent or empty field.
+        /// </summary>
+        public sbyte GetFieldChar( short inx )
+        {
+            gtString field = GetField( inx );
+            if ( field == null )
+                return 0 ;
+            return field.GetChar( 0 );
+        }
+
         public gtString GetSentence()
         {
 

@@ -7,7 +7,7 @@ namespace GpsToolsNET {
         /// This method will transform the ground speed of this track
         /// into the requested units.
         /// </summary>
-        public double GetGroundSpeed(short frm)
+        public unsafe double GetGroundSpeed(short frm)
         {
             // An out-of-range frm sets the error state and returns 0, so a result of 0 cannot tell
             // a stopped receiver from a bad argument; callers must check the error.

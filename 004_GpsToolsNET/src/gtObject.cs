@@ -9,6 +9,18 @@ namespace GpsToolsNET
         private int m_refcnt ;
         private int m_handle ;
         private gtCriticalSection m_cs ;
+
+        // a new object holds the one reference of its creator
+        public gtObject()
+        {
+            m_refcnt = 1 ;
+        }
+
+        // override to free what the object owns; called once Release has returned 0
+        public virtual void __dtor()
+        {
+
+        }
         
         public void AddRef()
         {

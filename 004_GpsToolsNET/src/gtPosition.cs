@@ -35,6 +35,107 @@ namespace GpsToolsNET
         private bool    m_license_valid ;
 
         /// <summary>
+        /// A fresh position at 0,0 in the default datum and grid; license_valid true skips the
+        /// licence check of SetDatum and SetGrid.
+        /// </summary>
+        public gtPosition( bool license_valid )
+        {
+            m_pDatumCalc = new gtDatumCalc();
+            m_init();
+            m_license_valid = license_valid ;
+        }
+
+        public gtPosition( gtPosition p )
+        {
+            m_pDatumCalc     = new gtDatumCalc( p.m_pDatumCalc );
+            m_alt_sea_level  = p.m_alt_sea_level ;
+            m_lat_degrees    = p.m_lat_degrees ;
+            m_lat_minutes    = p.m_lat_minutes ;
+            m_lat_seconds    = p.m_lat_seconds ;
+            m_long_degrees   = p.m_long_degrees ;
+            m_long_minutes   = p.m_long_minutes ;
+            m_long_seconds   = p.m_long_seconds ;
+            m_datum_dirty    = p.m_datum_dirty ;
+            m_grid_dirty     = p.m_grid_dirty ;
+            m_fresh          = p.m_fresh ;
+            m_license_valid  = p.m_license_valid ;
+        }
+
+        /// <summary>
+        /// From NMEA fields: latitude ddmm.mmmm and longitude dddmm.mmmm with their hemisphere
+        /// letters, altitude above mean sea level and the geoid separation (their sum is the
+        /// ellipsoid height). NMEA gives WGS 84; the position is moved into datum_inx.
+        /// </summary>
+        public gtPosition( gtString lat , gtString lat_hemi , gtString lon , gtString lon_hemi , double alt_sea_level , double geoid_sep , short datum_inx )
+        {
+            short  deg = 0 ;
+            short  min = 0 ;
+            double sec = 0 ;
+
+            m_pDatumCalc = new gtDatumCalc();
+            m_init();
+
+            m_parse_nmea_degrees( lat , ref deg , ref min , ref sec );
+            SetLatitudeDMS( deg , min , sec , lat_hemi != null ? lat_hemi : new gtString( "" ) );
+            m_parse_nmea_degrees( lon , ref deg , ref min , ref sec );
+            SetLongitudeDMS( deg , min , sec , lon_hemi != null ? lon_hemi : new gtString( "" ) );
+
+            m_pDatumCalc.altitude = alt_sea_level + geoid_sep ;
+            m_alt_sea_level       = alt_sea_level ;
+
+            if ( datum_inx != m_pDatumCalc.datumInx )
+            {
+                m_pDatumCalc.ChangeDatum( datum_inx );
+                m_copy_err( m_pDatumCalc );
+                m_set_lat_dms();
+                m_set_long_dms();
+            }
+        }
+
+        public override void __dtor()
+        {
+            if ( m_pDatumCalc != null )
+            {
+                if ( m_pDatumCalc.Release() == 0 )
+                    m_pDatumCalc.__dtor();
+                m_pDatumCalc = null ;
+            }
+        }
+
+        /// <summary>
+        /// Latitude as positive degrees, minutes and seconds with "N" or "S".
+        /// </summary>
+        public void GetLatitudeDMS( ref short degrees , ref short minutes , ref double seconds , ref gtString hemi )
+        {
+            m_clear_err();
+            this.m_recalc_lonlat();
+            m_fresh = false;
+
+            degrees = m_lat_degrees ;
+            minutes = m_lat_minutes ;
+            seconds = m_lat_seconds ;
+            if ( m_pDatumCalc.latitude < 0.0 )
+                hemi = new gtString( "S" );
+            else
+                hemi = new gtString( "N" );
+        }
+
+        public void GetLongitudeDMS( ref short degrees , ref short minutes , ref double seconds , ref gtString hemi )
+        {
+            m_clear_err();
+            this.m_recalc_lonlat();
+            m_fresh = false;
+
+            degrees = m_long_degrees ;
+            minutes = m_long_minutes ;
+            seconds = m_long_seconds ;
+            if ( m_pDatumCalc.longitude < 0.0 )
+                hemi = new gtString( "W" );
+            else
+                hemi = new gtString( "E" );
+        }
+
+        /// <summary>
         /// frm 0 returns height above mean sea level and frm 1 returns ellipsoid height. Other
         /// values set error 10003 and return 0.
         /// </summary>

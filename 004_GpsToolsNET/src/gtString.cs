@@ -8,6 +8,21 @@ namespace GpsToolsNET
         // this is the *standard* way to handle strings accross platform in C#
         private string m_pString ;
 
+        public gtString( string s )
+        {
+            m_pString = s ;
+        }
+
+        /// <summary>
+        /// Degrees, minutes, seconds and hemisphere as text, e.g. 48°07'02.280"N; seconds keep
+        /// three decimals whatever the device locale.
+        /// </summary>
+        public gtString( short deg , short min , double sec , sbyte hemi )
+        {
+            NumberFormatInfo dec = new CultureInfo(1033).NumberFormat ;
+            m_pString = deg.ToString( dec ) + "\u00b0" + min.ToString( "00" , dec ) + "'" + sec.ToString( "00.000" , dec ) + "\"" + ( char ) hemi ;
+        }
+
         /// <summary>
         /// Parses with culture 1033, so a period is always the decimal mark, whatever the device
         /// locale. An empty string gives 0, but other bad text throws FormatException.
