@@ -6,6 +6,114 @@ namespace GpsToolsNET {
 	/// Serial port calls go to the CE or the XP function set, chosen by m_compact.
 	/// </summary>
 	internal class gtSerial : gtObject {
+		public gtSerial() {
+			m_handle = 0;
+			m_last_error = 0;
+			// Module's coredll imports apply only on Windows CE.
+			m_compact = (Environment.OSVersion.Platform == PlatformID.WinCE);
+		}
+
+		// Opens the port with reads that wait at most READ_TIMEOUT ms.
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool Open(Int16 port) {
+			m_clear_err();
+
+			Close();
+			// CE names a port "COM1:"; Windows reaches every port, also above 9, as "\\.\COM10".
+			string name;
+			if (m_compact)
+				name = "COM" + port + ":";
+			else
+				name = "\\\\.\\COM" + port;
+			Int32 handle = CreateFile(name,
+										unchecked((Int32) 0xC0000000),	// GENERIC_READ | GENERIC_WRITE
+										0,
+										null,
+										3,	// OPEN_EXISTING
+										0,
+										null
+									);
+			if (handle == -1 || handle == 0) {
+				m_last_error = Marshal.GetLastWin32Error();
+				m_set_err(10002, m_errmsg_open);
+				return false;
+			}
+			m_handle = handle;
+
+			// ReadFile returns once the buffer is full or READ_TIMEOUT ms have passed; writes give
+			// up after a second.
+			COMMTIMEOUTS timeouts;
+			if (GetCommTimeouts(m_handle, &timeouts)) {
+				timeouts.ReadIntervalTimeout = 0;
+				timeouts.ReadTotalTimeoutMultiplier = 0;
+				timeouts.ReadTotalTimeoutConstant = READ_TIMEOUT;
+				timeouts.WriteTotalTimeoutMultiplier = 0;
+				timeouts.WriteTotalTimeoutConstant = 1000;
+				if (SetCommTimeouts(m_handle, &timeouts)) {
+					// Stale bytes are dropped and DTR raised, which some receivers take as power.
+					PurgeComm(m_handle, 0x0004 | 0x0008);	// PURGE_TXCLEAR | PURGE_RXCLEAR
+					EscapeCommFunction(m_handle, 5);	// SETDTR
+					return true;
+				}
+			}
+			m_last_error = Marshal.GetLastWin32Error();
+			Close();
+			m_set_err(10002, m_errmsg_open);
+			return false;
+		}	// Open
+
+		// 8 data bits, no parity, one stop bit, as NMEA 0183 sends; other settings stay as they are.
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool SetBaudRate(Int32 baud_rate) {
+			m_clear_err();
+
+			DCB dcb;
+			dcb.DCBlength = (uint) sizeof(DCB);
+			if (GetCommState(m_handle, &dcb)) {
+				dcb.BaudRate = (uint) baud_rate;
+				dcb.ByteSize = 8;
+				dcb.Parity = 0;		// NOPARITY
+				dcb.StopBits = 0;	// ONESTOPBIT
+				if (SetCommState(m_handle, &dcb))
+					return true;
+			}
+			m_last_error = Marshal.GetLastWin32Error();
+			m_set_err(10002, m_errmsg_baud_rate);
+			return false;
+		}	// SetBaudRate
+
+		// Returns the bytes read into buf, 0 when none came within the timeout, -1 on an error.
+		public unsafe Int32 Read(sbyte* buf, Int32 len) {
+			m_clear_err();
+
+			Int32 read = 0;
+			if (ReadFile(m_handle, buf, len, &read, null) == 0) {
+				m_last_error = Marshal.GetLastWin32Error();
+				m_set_err(10002, m_errmsg_read);
+				return -1;
+			}
+			return read;
+		}	// Read
+
+		// Writes all len bytes; false on an error or when the port takes no more within its timeout.
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool Write(sbyte* buf, Int32 len) {
+			m_clear_err();
+
+			Int32 written;
+			while (len > 0) {
+				written = 0;
+				if (WriteFile(m_handle, buf, len, &written, null) == 0 || written == 0) {
+					m_last_error = Marshal.GetLastWin32Error();
+					m_set_err(10002, m_errmsg_write);
+					return false;
+				}
+				buf += written;
+				len -= written;
+			}
+			return true;
+		}	// Write
+
 		// Win32 functions
 		private unsafe int ReadFile(
 			Int32 handle,
@@ -175,12 +283,26 @@ namespace GpsToolsNET {
 		private Int32 m_handle;
 		private Int32 m_last_error;
 		private bool m_compact;
+
+		// The longest a ReadFile waits, in ms; gtNmeaSerial counts its timeouts in such reads.
+		public const UInt32 READ_TIMEOUT = 100;
+
+		// Error texts, NUL-terminated ASCII that lives as long as the process.
+		private static readonly unsafe sbyte* m_errmsg_open = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to open the COM port");
+		private static readonly unsafe sbyte* m_errmsg_baud_rate = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to set the baud rate of the COM port");
+		private static readonly unsafe sbyte* m_errmsg_read = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to read from the COM port");
+		private static readonly unsafe sbyte* m_errmsg_write = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to write to the COM port");
 	}
 
 	/// <summary>
 	/// Wraps an AutoResetEvent, so one successful wait resets it.
 	/// </summary>
 	internal class gtEvent : gtObject {
+		// Starts unsignalled.
+		public gtEvent() {
+			m_state = false;
+			m_event = new System.Threading.AutoResetEvent(false);
+		}
 		public void Set() {
 			m_event.Set();
 		}

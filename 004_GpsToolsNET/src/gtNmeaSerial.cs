@@ -3,6 +3,20 @@ using System.Runtime.InteropServices;
 
 namespace GpsToolsNET {
 	internal partial class gtNmeaSerial : gtObject {
+		public unsafe gtNmeaSerial() {
+			// Write is called from other threads than the serial thread.
+			MakeThreadSafe();
+			BaudRate = 0;
+			ComPort = 0;
+			pNmeaParser = null;
+			m_pSerial = null;
+			m_last_cmd = 0;
+			m_conn_timer = 0;
+			m_auto_connected = false;
+			m_write_buf = null;
+			m_write_len = 0;
+		}
+
 		// -------------------------
 		// NMEA functions
 		// -------------------------
@@ -200,6 +214,106 @@ namespace GpsToolsNET {
 
 			return true;
 		}	// Flush
+
+		// Tries the port (every port from 1 to 16 with port 0) at every rate gtEngine.SetBaudRate
+		// accepts, 4800 first as NMEA 0183 sends; in auto-detect mode the rate is not known here.
+		// The first valid sentence within CONN_READS reads keeps the port open and returns 3, with
+		// the sentence ready in pNmeaParser; 1 when the end event is set, 0 when nothing was found.
+		private unsafe Int16 m_autodetect(gtEvent event_to_cancel, Int16 com_port) {
+			sbyte* buf = stackalloc sbyte[READ_LEN];
+			Int16 first = com_port, last = com_port;
+			if (com_port == 0) {
+				first = 1;
+				last = 16;
+			}
+
+			for (Int16 port = first; port <= last; port++) {
+				for (int rate = 0; rate < m_baud_rates.Length; rate++) {
+					if (event_to_cancel.WaitTimeout(0))
+						return 1;
+					if (OpenPort(port, m_baud_rates[rate]) == false)
+						continue;
+					for (Int16 reads = 0; ; reads++) {
+						if (pNmeaParser.Parse()) {
+							m_auto_connected = true;
+							m_conn_timer = CONN_READS;
+							return 3;
+						}
+						if (reads == CONN_READS)
+							break;
+						if (event_to_cancel.WaitTimeout(0)) {
+							Close();
+							return 1;
+						}
+						Int32 len = m_pSerial.Read(buf, READ_LEN);
+						if (len < 0)
+							break;
+						pNmeaParser.Write(buf, len);
+					}
+					Close();
+				}
+			}
+
+			// Nothing found: the next round starts a second later, unless the end event comes.
+			if (event_to_cancel.WaitTimeout(1000))
+				return 1;
+			return 0;
+		}	// m_autodetect
+
+		// Reads until a sentence is ready (4; 3 when it is the first after the port opened or data
+		// was lost), sending the queued writes before each read. After CONN_READS reads without a
+		// valid sentence the data counts as lost (2); a port found by auto-detection is then closed
+		// so that Run detects it again. The end event closes the port and gives 1.
+		private unsafe Int16 m_read_sentence(gtEvent event_to_cancel) {
+			sbyte* buf = stackalloc sbyte[READ_LEN];
+
+			while (true) {
+				if (event_to_cancel.WaitTimeout(0)) {
+					Close();
+					return 1;
+				}
+
+				if (pNmeaParser.Parse()) {
+					Int16 found = (Int16) (m_conn_timer == 0 ? 3 : 4);
+					m_conn_timer = CONN_READS;
+					return found;
+				}
+
+				if (m_conn_timer > 0) {
+					m_conn_timer--;
+					if (m_conn_timer == 0) {
+						if (m_auto_connected)
+							Close();
+						return 2;
+					}
+				}
+
+				Lock();
+				if (m_write_buf != null) {
+					m_pSerial.Write(m_write_buf, m_write_len);
+					Module.delete(m_write_buf);
+					m_write_buf = null;
+					m_write_len = 0;
+				}
+				Unlock();
+
+				Int32 len = m_pSerial.Read(buf, READ_LEN);
+				if (len > 0)
+					pNmeaParser.Write(buf, len);
+				// A failing port is tried again no faster than its read timeout.
+				else if (len < 0 && event_to_cancel.WaitTimeout((Int32) gtSerial.READ_TIMEOUT)) {
+					Close();
+					return 1;
+				}
+			}
+		}	// m_read_sentence
+
+		// Bytes taken per read; the parser's 512-byte ring holds them with an unfinished sentence.
+		private const Int32 READ_LEN = 128;
+		// Reads without a valid sentence before the data counts as lost: 2 s of READ_TIMEOUT.
+		private const Int16 CONN_READS = 20;
+		private static readonly Int32[] m_baud_rates = { 4800, 9600, 19200, 38400, 57600, 115200, 2400, 1200,
+			600, 300, 110, 14400, 56000, 128000, 256000 };
 
 		// Public stuff ---------------------------------------------
 		public Int32 BaudRate;
