@@ -1019,7 +1019,7 @@ namespace ATMapPoint
 		#region GPS Events
 		private void OnNavigationFormClosing(object sender, CancelEventArgs e)
 		{
-			GPSParser.PortEnabled = false;
+			try { GPSParser.PortEnabled = false; } catch (Exception) { }
 			SaveFile(_controlForm.GetAppDataPath()+"\\navfavs.xml");
 		}
 
