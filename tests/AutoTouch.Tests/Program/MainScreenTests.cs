@@ -145,7 +145,7 @@ namespace AutoTouch.Tests.Program
 			SettingsForm settings = hub.formSettings;
 			Tap(_main, "settings");
 			Assert.Same(settings, Showing(hub));
-			Activate(settings);
+			Activate(settings); Assert.Equal(80, ((TrackBar) DialogDriver.Named(settings, "volumeMusic")).Value);
 
 			((CheckBox) DialogDriver.Named(settings, "checkBoxVoice")).Checked = true;
 			DialogDriver.Press(settings, "Done");
