@@ -454,6 +454,15 @@ namespace ATMapPoint
 								transformableImage.Image.Dispose();
 							transformableImage.Image = (Image) clipBoard.GetData(DataFormats.Bitmap, true);
 						}
+						else
+						{
+							// Mono's clipboard hands no bitmap back, so the map control draws itself.
+							Bitmap map = new Bitmap(axMappointControl.Width, axMappointControl.Height);
+							axMappointControl.DrawToBitmap(map, new Rectangle(Point.Empty, map.Size));
+							if (null != transformableImage.Image)
+								transformableImage.Image.Dispose();
+							transformableImage.Image = map;
+						}
 					}
 				}
 			}

@@ -68,7 +68,7 @@ namespace AutoTouch.Tests.Navigation
 		}
 
 		/// <summary>A new page on the hub, which is made on first use with these settings.</summary>
-		NavigationForm Open(bool voice = false, GeoUnits units = GeoUnits.geoMiles)
+		NavigationForm Open(bool voice = false, GeoUnits units = GeoUnits.geoMiles, bool rotate = false)
 		{
 			if (_hub == null)
 			{
@@ -78,7 +78,7 @@ namespace AutoTouch.Tests.Navigation
 				Directory.CreateDirectory(appData);
 				IFormatter soap = (IFormatter) Activator.CreateInstance(Type.GetType("System.Runtime.Serialization.Formatters.Soap.SoapFormatter, System.Runtime.Serialization.Formatters.Soap, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", true));
 				using (Stream stream = File.Create(appData + "\\Settings.xml"))
-					soap.Serialize(stream, new SettingsData { strSkin = skin, strNightSkin = skin, bSpeaking = voice, volNavigation = 80 });
+					soap.Serialize(stream, new SettingsData { strSkin = skin, strNightSkin = skin, bSpeaking = voice, bMapRotation = rotate, volNavigation = 80 });
 				_hub = new ControllingForm(_main);
 				Assert.True(_hub.Initialised);
 			}
@@ -403,6 +403,20 @@ namespace AutoTouch.Tests.Navigation
 			Menu(nav, "Go to address", "PIKE", -1);
 			Handle(nav, "GPSParser_OnMovement", Moving(10, 90));
 			Assert.Equal(11.5.ToString("0.0") + "mph", Find(nav, "labelSpeed").Text);
+		}
+
+		[Fact]
+		public void WithRotationOnTheMapShowsTurnedAgainstTheHeading()
+		{
+			NavigationForm nav = Open(rotate: true);
+			Fix(nav, Lat, Lon);
+			Menu(nav, "Go to address", "PIKE", -1);
+			Handle(nav, "GPSParser_OnMovement", Moving(10, 45));
+			Fix(nav, Lat, Lon);
+			PaintWithTransparency.TransformableImage image = (PaintWithTransparency.TransformableImage) Find(nav, "transformableImage");
+			Assert.True(image.Visible);
+			Assert.NotNull(image.Image);
+			Assert.Equal(315, image.Angle);
 		}
 	}
 }
