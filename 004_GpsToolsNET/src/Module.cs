@@ -26,6 +26,10 @@ using System.Runtime.InteropServices;
         public static unsafe readonly sbyte* ERRMSG_AUTODETECT_MODE_NOT_ALLOWED = m_errmsg("Not allowed in auto-detect mode");
         public static unsafe readonly sbyte* ERRMSG_NOEVENT_NOT_SET = m_errmsg("NoEvents must be set");
         public static unsafe readonly sbyte* ERRMSG_FAILED_TO_END_SERIAL_THREAD = m_errmsg("Failed to end the serial thread");
+        public static unsafe readonly sbyte* ERRMSG_FAILED_TO_OPEN_PORT = m_errmsg("Failed to open the COM port");
+        public static unsafe readonly sbyte* ERRMSG_FAILED_TO_SET_BAUDRATE = m_errmsg("Failed to set the baud rate of the COM port");
+        public static unsafe readonly sbyte* ERRMSG_FAILED_TO_READ_PORT = m_errmsg("Failed to read from the COM port");
+        public static unsafe readonly sbyte* ERRMSG_FAILED_TO_WRITE_PORT = m_errmsg("Failed to write to the COM port");
         public static unsafe readonly sbyte* ERRMSG_INVALID_LICENSE_KEY = m_errmsg("Invalid license key");
 
         private static unsafe sbyte* m_errmsg(string text)

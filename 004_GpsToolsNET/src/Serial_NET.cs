@@ -35,7 +35,7 @@ namespace GpsToolsNET {
 									);
 			if (handle == -1 || handle == 0) {
 				m_last_error = Marshal.GetLastWin32Error();
-				m_set_err(10002, m_errmsg_open);
+				m_set_err(10002, Module.ERRMSG_FAILED_TO_OPEN_PORT);
 				return false;
 			}
 			m_handle = handle;
@@ -58,7 +58,7 @@ namespace GpsToolsNET {
 			}
 			m_last_error = Marshal.GetLastWin32Error();
 			Close();
-			m_set_err(10002, m_errmsg_open);
+			m_set_err(10002, Module.ERRMSG_FAILED_TO_OPEN_PORT);
 			return false;
 		}	// Open
 
@@ -78,7 +78,7 @@ namespace GpsToolsNET {
 					return true;
 			}
 			m_last_error = Marshal.GetLastWin32Error();
-			m_set_err(10002, m_errmsg_baud_rate);
+			m_set_err(10002, Module.ERRMSG_FAILED_TO_SET_BAUDRATE);
 			return false;
 		}	// SetBaudRate
 
@@ -89,7 +89,7 @@ namespace GpsToolsNET {
 			Int32 read = 0;
 			if (ReadFile(m_handle, buf, len, &read, null) == 0) {
 				m_last_error = Marshal.GetLastWin32Error();
-				m_set_err(10002, m_errmsg_read);
+				m_set_err(10002, Module.ERRMSG_FAILED_TO_READ_PORT);
 				return -1;
 			}
 			return read;
@@ -105,7 +105,7 @@ namespace GpsToolsNET {
 				written = 0;
 				if (WriteFile(m_handle, buf, len, &written, null) == 0 || written == 0) {
 					m_last_error = Marshal.GetLastWin32Error();
-					m_set_err(10002, m_errmsg_write);
+					m_set_err(10002, Module.ERRMSG_FAILED_TO_WRITE_PORT);
 					return false;
 				}
 				buf += written;
@@ -286,12 +286,6 @@ namespace GpsToolsNET {
 
 		// The longest a ReadFile waits, in ms; gtNmeaSerial counts its timeouts in such reads.
 		public const UInt32 READ_TIMEOUT = 100;
-
-		// Error texts, NUL-terminated ASCII that lives as long as the process.
-		private static readonly unsafe sbyte* m_errmsg_open = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to open the COM port");
-		private static readonly unsafe sbyte* m_errmsg_baud_rate = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to set the baud rate of the COM port");
-		private static readonly unsafe sbyte* m_errmsg_read = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to read from the COM port");
-		private static readonly unsafe sbyte* m_errmsg_write = (sbyte*) Marshal.StringToHGlobalAnsi("Failed to write to the COM port");
 	}
 
 	/// <summary>
