@@ -83,6 +83,24 @@ namespace AutoTouch.Tests.Program
 			typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
 		}
 
+		/// <summary>Presses on the next dialog of type T once it is on screen, as a finger would.</summary>
+		static Timer Answer<T>(Action<T> steps) where T : Form
+		{
+			Timer timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f is T && f.Visible)
+					{
+						timer.Stop();
+						steps((T) f);
+						return;
+					}
+			};
+			timer.Start();
+			return timer;
+		}
+
 		static Color Painted(ATBase page, Point p)
 		{
 			using (Bitmap bitmap = new Bitmap(page.Width, page.Height))
@@ -148,8 +166,10 @@ namespace AutoTouch.Tests.Program
 			Activate(settings); Assert.Equal(80, ((TrackBar) DialogDriver.Named(settings, "volumeMusic")).Value);
 
 			((CheckBox) DialogDriver.Named(settings, "checkBoxVoice")).Checked = true;
+			ControllingForm.colorBackground = Color.Red;
 			DialogDriver.Press(settings, "Done");
 			Assert.True(settings.UseVoiceNavigation);
+			Assert.Equal(Color.FromArgb(32, 32, 32).ToArgb(), ControllingForm.colorBackground.ToArgb());
 			Assert.True(File.Exists(Path.Combine(_root, "AutoTouch", "Settings.xml")));
 			Assert.Same(_main, Showing(hub));
 
@@ -180,6 +200,20 @@ namespace AutoTouch.Tests.Program
 		}
 
 		[Fact]
+		public void SystemMenuExitAndItsConfirmationEndTheProgram()
+		{
+			ControllingForm hub = Start();
+			hub.Show();
+			bool closed = false;
+			hub.FormClosed += delegate { closed = true; };
+
+			using (Answer<TouchMenu>(menu => { DialogDriver.Press(menu, "Exit"); Answer<TouchMenu>(sure => DialogDriver.Press(sure, "Exit Application")); }))
+				Tap(_main, "system");
+
+			Assert.True(closed);
+		}
+
+		[Fact]
 		public void PressedLookShowsOnlyWhileAHotspotIsHeld()
 		{
 			Start();
@@ -206,21 +240,8 @@ namespace AutoTouch.Tests.Program
 			typeof(SettingsForm).GetMethod("SaveFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(saver, new object[] { Path.Combine(_root, "AutoTouch", "Settings.xml") });
 
 			string report = null;
-			Timer timer = new Timer { Interval = 50 };
-			timer.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms)
-					if (f is ErrorReport && f.Visible)
-					{
-						timer.Stop();
-						report = ((ErrorReport) f).MessageText;
-						DialogDriver.Press(f, "OK");
-						return;
-					}
-			};
-			timer.Start();
-			_hub = new ControllingForm(_main);
-			timer.Dispose();
+			using (Answer<ErrorReport>(f => { report = f.MessageText; DialogDriver.Press(f, "OK"); }))
+				_hub = new ControllingForm(_main);
 
 			Assert.False(_hub.Initialised);
 			Assert.StartsWith("Failed to load skin file.", report);
