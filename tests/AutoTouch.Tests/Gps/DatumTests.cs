@@ -1,14 +1,11 @@
 using System;
-using System.Reflection;
-using System.Reflection.Emit;
-using System.Runtime.InteropServices;
 using GpsToolsNET;
 using Xunit;
 
 namespace AutoTouch.Tests.Gps
 {
     // gtDatumCalc on its own: expected values computed with PROJ (cs2cs, and cct's molodensky).
-    public class DatumTests
+    public unsafe class DatumTests
     {
         const double Deg = Math.PI / 180;
 
@@ -122,38 +119,23 @@ namespace AutoTouch.Tests.Gps
             dc.northing = 2;
             dc.CalcGrid();
             Assert.Equal(10003, dc.GetErrNum());
-            Assert.Equal(Msg("ERRMSG_UNKNOWN_GRID"), Desc(dc));
+            Assert.Equal((IntPtr) Module.ERRMSG_UNKNOWN_GRID, Desc(dc));
             Assert.Equal(1, dc.easting);
             dc.CalcLongLat();
-            Assert.Equal(Msg("ERRMSG_UNKNOWN_GRID"), Desc(dc));
+            Assert.Equal((IntPtr) Module.ERRMSG_UNKNOWN_GRID, Desc(dc));
             Assert.Equal(10, dc.latitude / Deg, 12);
 
             dc = At(5, gtDatumCalc.GRID_SPCS83, 33, 10, 10);   // a UTM zone number, no State Plane zone
             dc.CalcLongLat();
             Assert.Equal(10003, dc.GetErrNum());
-            Assert.Equal(Msg("ERRMSG_INVALID_ZONE"), Desc(dc));
+            Assert.Equal((IntPtr) Module.ERRMSG_INVALID_ZONE, Desc(dc));
             Assert.Equal(10, dc.longitude / Deg, 12);
         }
 
-        // the error text pointers, read through IL since this assembly has no unsafe code
+        // the error text pointers
         static IntPtr Desc(gtError err)
         {
-            return Read(il => { il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Callvirt, typeof(gtError).GetMethod("GetErrDesc")); }, err);
-        }
-
-        static IntPtr Msg(string name)
-        {
-            var f = typeof(gtError).Assembly.GetType("Module").GetField(name, BindingFlags.Public | BindingFlags.Static);
-            return Read(il => il.Emit(OpCodes.Ldsfld, f), null);
-        }
-
-        static IntPtr Read(Action<ILGenerator> body, gtError arg)
-        {
-            var dm = new DynamicMethod("read", typeof(IntPtr), new[] { typeof(gtError) }, typeof(DatumTests).Module, true);
-            var il = dm.GetILGenerator();
-            body(il);
-            il.Emit(OpCodes.Ret);
-            var p = ((Func<gtError, IntPtr>)dm.CreateDelegate(typeof(Func<gtError, IntPtr>)))(arg);
+            IntPtr p = (IntPtr) err.GetErrDesc();
             Assert.NotEqual(IntPtr.Zero, p);
             return p;
         }
