@@ -298,24 +298,30 @@ namespace MapPoint
 		}
 	}
 
-	public class FindResults : IEnumerable
+	// A counted, enumerable list, as FindResults and Directions are.
+	public class Results<T> : IEnumerable
 	{
-		private readonly List<Location> _locations;
+		private readonly List<T> _items;
 
-		internal FindResults(List<Location> locations)
+		internal Results(List<T> items)
 		{
-			_locations = locations;
+			_items = items;
 		}
 
 		public int Count
 		{
-			get { return _locations.Count; }
+			get { return _items.Count; }
 		}
 
 		public IEnumerator GetEnumerator()
 		{
-			return _locations.GetEnumerator();
+			return _items.GetEnumerator();
 		}
+	}
+
+	public class FindResults : Results<Location>
+	{
+		internal FindResults(List<Location> locations) : base(locations) { }
 	}
 
 	public class Route
@@ -397,24 +403,9 @@ namespace MapPoint
 		}
 	}
 
-	public class Directions : IEnumerable
+	public class Directions : Results<Direction>
 	{
-		private readonly List<Direction> _directions;
-
-		internal Directions(List<Direction> directions)
-		{
-			_directions = directions;
-		}
-
-		public int Count
-		{
-			get { return _directions.Count; }
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return _directions.GetEnumerator();
-		}
+		internal Directions(List<Direction> directions) : base(directions) { }
 	}
 
 	public class Direction
