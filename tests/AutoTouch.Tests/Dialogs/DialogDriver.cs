@@ -110,6 +110,20 @@ namespace AutoTouch.Tests.Dialogs
 			return root.Controls.Find(name, true)[0];
 		}
 
+		/// <summary>
+		/// Saves settings where SettingsForm reads them, with its own writer:
+		/// GetAppDataPath() + "\\Settings.xml".
+		/// </summary>
+		public static void SaveSettings(SettingsData data)
+		{
+			string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\AutoTouch";
+			Directory.CreateDirectory(appData);
+			SettingsForm saver = new SettingsForm();
+			typeof(SettingsForm).GetField("_settingsData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saver, data);
+			typeof(SettingsForm).GetMethod("SaveFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(saver, new object[] { appData + "\\Settings.xml" });
+			saver.Dispose();
+		}
+
 		/// <summary>Raises a protected Control event method, such as OnClick or OnMouseUp.</summary>
 		public static void Raise(Control control, string method, EventArgs e)
 		{

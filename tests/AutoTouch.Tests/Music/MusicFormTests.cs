@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using AutoTouch.Tests.Dialogs;
 using AutoTouchDLL;
@@ -57,18 +56,7 @@ namespace AutoTouch.Tests.Music
 			File.WriteAllText(skin, "<AutoTouchSkin><pages><page name=\"Music\" ref=\"" + typeof(MusicForm).Assembly.Location
 				+ "\" type=\"MusicForm\" /></pages><Music><Shuffle image=\"" + Path.Combine(_root, "glow.png")
 				+ "\" pos=\"300, 300\" /><HotSpots " + spots + " /></Music></AutoTouchSkin>");
-			// Saved settings, where SettingsForm reads them: GetAppDataPath() + "\\Settings.xml".
-			string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\AutoTouch";
-			Directory.CreateDirectory(appData);
-			IFormatter soap = (IFormatter) Activator.CreateInstance(Type.GetType("System.Runtime.Serialization.Formatters.Soap.SoapFormatter, System.Runtime.Serialization.Formatters.Soap, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", true));
-			using (Stream stream = File.Create(appData + "\\Settings.xml"))
-				soap.Serialize(stream, new SettingsData { strSkin = skin, strNightSkin = skin, volMusic = 37, volNavigation = 80 });
-
-			// The hub reports status to a splash whose thread may not have made its window yet (a
-			// race in SplashScreen), so the splash is started here first and waited for.
-			SplashScreen.ShowSplash();
-			for (int i = 0; i < 500 && !SplashShown(); i++)
-				System.Threading.Thread.Sleep(10);
+			DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin, volMusic = 37, volNavigation = 80 });
 			_hub = new ControllingForm(_main);
 			Assert.True(_hub.Initialised);
 			_hub.SwitchTo("Music");
@@ -86,16 +74,6 @@ namespace AutoTouch.Tests.Music
 			foreach (KeyValuePair<string, string> pair in _env)
 				Environment.SetEnvironmentVariable(pair.Key, pair.Value);
 			Directory.Delete(_root, true);
-		}
-
-		// Indexed rather than enumerated, as the splash thread adds to the list.
-		static bool SplashShown()
-		{
-			FormCollection forms = Application.OpenForms;
-			for (int i = 0; i < forms.Count; i++)
-				if (forms[i] is SplashScreen && forms[i].IsHandleCreated)
-					return true;
-			return false;
 		}
 
 		void SetEnv(string name, string value)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Xml;
 using ATMapPoint;
@@ -74,11 +73,7 @@ namespace AutoTouch.Tests.Navigation
 			{
 				string skin = Path.Combine(_root, "Skin.xml");
 				File.WriteAllText(skin, "<AutoTouchSkin />");
-				string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\AutoTouch";
-				Directory.CreateDirectory(appData);
-				IFormatter soap = (IFormatter) Activator.CreateInstance(Type.GetType("System.Runtime.Serialization.Formatters.Soap.SoapFormatter, System.Runtime.Serialization.Formatters.Soap, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", true));
-				using (Stream stream = File.Create(appData + "\\Settings.xml"))
-					soap.Serialize(stream, new SettingsData { strSkin = skin, strNightSkin = skin, bSpeaking = voice, bMapRotation = rotate, volNavigation = 80 });
+				DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin, bSpeaking = voice, bMapRotation = rotate, volNavigation = 80 });
 				_hub = new ControllingForm(_main);
 				Assert.True(_hub.Initialised);
 			}

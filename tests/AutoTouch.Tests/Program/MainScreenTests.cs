@@ -234,10 +234,7 @@ namespace AutoTouch.Tests.Program
 		{
 			string skin = Path.Combine(_root, "broken.xml");
 			File.WriteAllText(skin, "<AutoTouchSkin><Main>");
-			SettingsForm saver = new SettingsForm();
-			Directory.CreateDirectory(Path.Combine(_root, "AutoTouch"));
-			typeof(SettingsForm).GetField("_settingsData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saver, new SettingsData { strSkin = skin, strNightSkin = skin });
-			typeof(SettingsForm).GetMethod("SaveFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(saver, new object[] { Path.Combine(_root, "AutoTouch", "Settings.xml") });
+			DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin });
 
 			string report = null;
 			using (Answer<ErrorReport>(f => { report = f.MessageText; DialogDriver.Press(f, "OK"); }))
