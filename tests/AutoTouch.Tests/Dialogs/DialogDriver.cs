@@ -111,6 +111,31 @@ namespace AutoTouch.Tests.Dialogs
 		}
 
 		/// <summary>
+		/// Runs the steps on the next dialog of type T that the code under test shows, once it is
+		/// on screen; a dialog the steps leave open is ended with Abort. The caller disposes the
+		/// timer.
+		/// </summary>
+		public static Timer Answer<T>(Action<T> steps) where T : Form
+		{
+			Timer timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				T dialog = null;
+				foreach (Form f in Application.OpenForms)
+					if (f is T && f.Visible && !f.InvokeRequired)
+						dialog = (T) f;
+				if (dialog == null)
+					return;
+				timer.Stop();
+				steps(dialog);
+				if (dialog.DialogResult == DialogResult.None)
+					dialog.DialogResult = DialogResult.Abort;
+			};
+			timer.Start();
+			return timer;
+		}
+
+		/// <summary>
 		/// Saves settings where SettingsForm reads them, with its own writer:
 		/// GetAppDataPath() + "\\Settings.xml".
 		/// </summary>

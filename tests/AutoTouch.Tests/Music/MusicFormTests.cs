@@ -90,25 +90,10 @@ namespace AutoTouch.Tests.Music
 			DialogDriver.Raise(_music, "OnMouseUp", e);
 		}
 
-		/// <summary>
-		/// Runs the steps on the next dialog of type T once it is on screen; a dialog the steps
-		/// leave open is ended with Abort.
-		/// </summary>
+		// Answers the next dialog of type T; its timer goes with the test.
 		void Answer<T>(Action<T> steps) where T : Form
 		{
-			Timer timer = new Timer { Interval = 50 };
-			_timers.Add(timer);
-			timer.Tick += delegate
-			{
-				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !f.InvokeRequired);
-				if (dialog == null)
-					return;
-				timer.Stop();
-				steps(dialog);
-				if (dialog.DialogResult == DialogResult.None)
-					dialog.DialogResult = DialogResult.Abort;
-			};
-			timer.Start();
+			_timers.Add(DialogDriver.Answer(steps));
 		}
 
 		/// <summary>Steps down the sorted choices to the given one and presses Enter.</summary>

@@ -193,20 +193,9 @@ namespace AutoTouch.Tests.Navigation
 		/// <summary>Runs the steps on the next dialog of type T; one they leave open ends with Abort.</summary>
 		void Answer<T>(List<Timer> timers, Action<T> steps) where T : Form
 		{
-			Timer timer = new Timer { Interval = 50 };
+			Timer timer = DialogDriver.Answer<T>(dialog => { try { steps(dialog); } catch (Exception e) { _error = e; } });
 			_trash.Add(timer);
 			timers.Add(timer);
-			timer.Tick += delegate
-			{
-				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (dialog == null)
-					return;
-				timer.Stop();
-				try { steps(dialog); } catch (Exception e) { _error = e; }
-				if (dialog.DialogResult == DialogResult.None)
-					dialog.DialogResult = DialogResult.Abort;
-			};
-			timer.Start();
 		}
 
 		/// <summary>Loudest sample of the voice's last WAV file (16-bit after a 44-byte header).</summary>

@@ -83,24 +83,6 @@ namespace AutoTouch.Tests.Program
 			typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
 		}
 
-		/// <summary>Presses on the next dialog of type T once it is on screen, as a finger would.</summary>
-		static Timer Answer<T>(Action<T> steps) where T : Form
-		{
-			Timer timer = new Timer { Interval = 50 };
-			timer.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms)
-					if (f is T && f.Visible)
-					{
-						timer.Stop();
-						steps((T) f);
-						return;
-					}
-			};
-			timer.Start();
-			return timer;
-		}
-
 		static Color Painted(ATBase page, Point p)
 		{
 			using (Bitmap bitmap = new Bitmap(page.Width, page.Height))
@@ -207,7 +189,7 @@ namespace AutoTouch.Tests.Program
 			bool closed = false;
 			hub.FormClosed += delegate { closed = true; };
 
-			using (Answer<TouchMenu>(menu => { DialogDriver.Press(menu, "Exit"); Answer<TouchMenu>(sure => DialogDriver.Press(sure, "Exit Application")); }))
+			using (DialogDriver.Answer<TouchMenu>(menu => { DialogDriver.Press(menu, "Exit"); DialogDriver.Answer<TouchMenu>(sure => DialogDriver.Press(sure, "Exit Application")); }))
 				Tap(_main, "system");
 
 			Assert.True(closed);
@@ -237,7 +219,7 @@ namespace AutoTouch.Tests.Program
 			DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin });
 
 			string report = null;
-			using (Answer<ErrorReport>(f => { report = f.MessageText; DialogDriver.Press(f, "OK"); }))
+			using (DialogDriver.Answer<ErrorReport>(f => { report = f.MessageText; DialogDriver.Press(f, "OK"); }))
 				_hub = new ControllingForm(_main);
 
 			Assert.False(_hub.Initialised);
