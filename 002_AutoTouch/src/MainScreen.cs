@@ -53,6 +53,9 @@ namespace AutoTouch
 		[DllImport("advapi32.dll", ExactSpelling=true, SetLastError=true)]
 			internal static  extern bool AdjustTokenPrivileges( IntPtr htok, bool disall, ref TokPriv1Luid newst, int len, IntPtr prev, IntPtr relen);
 
+		[DllImport("kernel32.dll", ExactSpelling=true, SetLastError=true)]
+			internal static extern bool CloseHandle(IntPtr h);
+
 		public MainScreen()
 		{
 			_strFormName="MainForm";
@@ -104,6 +107,7 @@ namespace AutoTouch
    //
    // timerGC
    //
+   this.timerGC.Enabled = true;
    this.timerGC.Interval = 10000;
    this.timerGC.Tick += new System.EventHandler(this.OnTickGC);
    //
@@ -174,6 +178,7 @@ namespace AutoTouch
 			// Passing 0 and null for the previous-state buffer means the old privilege state is
 			// not returned.
 			AdjustTokenPrivileges( htok, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero);
+			CloseHandle(htok);
 
 			// Default Hibernate:
 			if(! SetSystemPowerState(false, true))
