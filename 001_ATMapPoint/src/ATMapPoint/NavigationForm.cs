@@ -556,7 +556,7 @@ namespace ATMapPoint
 			{
 				try
 				{
-					int nFav = 0;
+					int nFav = -1;
 					for( int iFav=0; iFav<rgFavNavSpots.Count; iFav++)
 					{
 						if ( string.Compare(goToPlace.EnteredText, rgFavNavSpots[iFav].strName,true)==0)
@@ -565,6 +565,8 @@ namespace ATMapPoint
 							break;
 						}
 					}
+					if (nFav < 0)
+						return;
 					FavouriteNavPoints fav = rgFavNavSpots[nFav];
 					MapPoint.Location loc;
 					MapPoint.Pushpin myPush;

@@ -260,6 +260,16 @@ namespace AutoTouch.Tests.Navigation
 		}
 
 		[Fact]
+		public void APlaceNameThatMatchesNoSavedPlaceRoutesNowhere()
+		{
+			NavigationForm nav = Open();
+			Fix(nav, Lat, Lon);
+			Menu(nav, "Save current location", "HOME");
+			Menu(nav, "Go to my places", "LONDON");
+			Assert.False(Route(nav).IsCalculated);
+		}
+
+		[Fact]
 		public void RecalculateStartsFromHereAndStopEndsTheRoute()
 		{
 			NavigationForm nav = Open();
