@@ -1262,12 +1262,14 @@ namespace ATMapPoint
 			try
 			{
 				IFormatter formatter = new SoapFormatter();
-				Stream stream = new FileStream(strFilename, FileMode.Create, FileAccess.Write, FileShare.None);
-				formatter.Serialize(stream, rgFavNavSpots);
-				stream.Close();
+				using (Stream stream = new FileStream(strFilename, FileMode.Create, FileAccess.Write, FileShare.None))
+					formatter.Serialize(stream, rgFavNavSpots);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				ErrorReport dlg = new ErrorReport();
+				dlg.MessageText = "Failed to save your places.\r\n" + e.Message;
+				dlg.ShowDialog(this);
 			}
 		}
 
@@ -1276,9 +1278,8 @@ namespace ATMapPoint
 			try
 			{
 				IFormatter formatter = new SoapFormatter();
-				Stream stream = new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.None);
-				rgFavNavSpots = (System.Collections.Generic.List<FavouriteNavPoints>)formatter.Deserialize(stream);
-				stream.Close();
+				using (Stream stream = new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.None))
+					rgFavNavSpots = (System.Collections.Generic.List<FavouriteNavPoints>)formatter.Deserialize(stream);
 			}
 			catch (Exception)
 			{

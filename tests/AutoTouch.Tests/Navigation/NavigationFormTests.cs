@@ -270,6 +270,21 @@ namespace AutoTouch.Tests.Navigation
 		}
 
 		[Fact]
+		public void PlacesThatCannotBeSavedAreReported()
+		{
+			NavigationForm nav = Open();
+			Directory.CreateDirectory(Path.Combine(_root, "AutoTouch", "navfavs.xml"));
+			Fix(nav, Lat, Lon);
+			bool reported = false;
+			List<Timer> timers = new List<Timer>();
+			Answer<TouchMenu>(timers, m => DialogDriver.Press(m, "Save current location"));
+			Answer<KeyScreen>(timers, k => DialogDriver.Press(k, "H", "Enter"));
+			Answer<ErrorReport>(timers, r => reported = true);
+			Run(nav, timers);
+			Assert.True(reported);
+		}
+
+		[Fact]
 		public void RecalculateStartsFromHereAndStopEndsTheRoute()
 		{
 			NavigationForm nav = Open();
