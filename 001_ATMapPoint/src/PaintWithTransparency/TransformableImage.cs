@@ -130,7 +130,7 @@ namespace PaintWithTransparency {
             mat.Reset();
             mat.RotateAt(angle, oldMid);
             graphics.Transform = mat;
-            graphics.DrawImage(image, newMid);
+            graphics.DrawImage(image, newMid.X, newMid.Y, width, height);
         }
         return newBitmap;
     }
@@ -160,6 +160,7 @@ namespace PaintWithTransparency {
             // Integer halves centre the bitmap; when it is larger than the control the location
             // goes negative and it is clipped evenly on both sides.
             Point location = new Point(Width / 2 - _imageRotated.Width / 2, Height / 2 - _imageRotated.Height / 2);
+            e.Graphics.Clear(BackColor);
             e.Graphics.DrawImage(_imageRotated, location);
         }
     }

@@ -415,6 +415,26 @@ namespace AutoTouch.Tests.Navigation
 		}
 
 		[Fact]
+		public void RotatedImageLeavesNoStalePixelsAroundIt()
+		{
+			using (PaintWithTransparency.TransformableImage image = new PaintWithTransparency.TransformableImage { Size = new Size(60, 60), BackColor = Color.Black })
+			using (Bitmap photo = new Bitmap(20, 20))
+			using (Bitmap screen = new Bitmap(60, 60))
+			{
+				using (Graphics g = Graphics.FromImage(photo))
+					g.Clear(Green);
+				using (Graphics g = Graphics.FromImage(screen))
+					g.Clear(Color.Red);   // what an earlier paint left
+				image.Image = photo;
+				image.Angle = 45;
+				image.DrawToBitmap(screen, new Rectangle(0, 0, 60, 60));
+				// Outside the image and in the rotation's transparent corners alike.
+				Assert.Equal(Color.Black.ToArgb(), screen.GetPixel(5, 5).ToArgb());
+				Assert.Equal(Color.Black.ToArgb(), screen.GetPixel(18, 18).ToArgb());
+			}
+		}
+
+		[Fact]
 		public void WithRotationOnTheMapShowsTurnedAgainstTheHeading()
 		{
 			NavigationForm nav = Open(rotate: true);
