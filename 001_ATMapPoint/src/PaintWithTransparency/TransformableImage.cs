@@ -26,6 +26,7 @@ namespace PaintWithTransparency {
       get { return _image; }
       set {
         _image = value;
+        if (_imageRotated != null) _imageRotated.Dispose();
         _imageRotated = null;
         this.Invalidate();
       }
@@ -37,6 +38,7 @@ namespace PaintWithTransparency {
         // The cache is only dropped when the angle really changes.
         if (_angle != value) {
           _angle = value;
+          if (_imageRotated != null) _imageRotated.Dispose();
           _imageRotated = null;
           this.Invalidate();
         }
@@ -126,6 +128,7 @@ namespace PaintWithTransparency {
         // oldMid keeps it centred. Example: 100x50 at 90° gives a 50x100 bitmap, oldMid (25,50)
         // and newMid (-25,25).
         PointF newMid = new PointF(oldMid.X - width / 2, oldMid.Y - height / 2);
+        using (mat)
         using (graphics) {
             mat.Reset();
             mat.RotateAt(angle, oldMid);
@@ -168,6 +171,7 @@ namespace PaintWithTransparency {
     // ---------------------------------------------------------------------------
 
     private void OnSize(object sender, System.EventArgs e) {
+        if (_imageRotated != null) _imageRotated.Dispose();
         _imageRotated = null;
     }
 
