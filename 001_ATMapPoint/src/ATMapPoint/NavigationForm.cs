@@ -241,6 +241,8 @@ namespace ATMapPoint
 		{
 			if( disposing )
 			{
+				if (null != _controlForm)
+					_controlForm.OnNavigationChange -= new ControllingForm.NavigationChangedEvent( OnNavigationChange );
 				lock(axMappointControl)
 				{
 					if (axMappointControl.ActiveMap != null)
