@@ -73,8 +73,11 @@ namespace AutoTouchDLL
 			SuspendLayout();
 			base.SkinChange();
 			// Loaded from the path set by ParseSkin, so a skin has to be parsed before this runs;
-			// a missing file throws out of the skin change.
+			// a missing file throws out of the skin change and keeps the old image.
+			Image imageOld = _imageShuffleOn;
 			_imageShuffleOn = Image.FromFile(strShuffleHighlightImage);
+			if (imageOld != null)
+				imageOld.Dispose();
 
 			labelNowPlayingAlbum.Location = rcAlbumName.Location;
 			labelNowPlayingAlbum.Size = rcAlbumName.Size;
@@ -410,13 +413,14 @@ namespace AutoTouchDLL
 		}
 
 		/// <summary>
-		/// Ready counts as a reason to start playing, so a freshly loaded queue starts on the first
-		/// press; every other state, stopped included, goes to pause.
+		/// Ready and stopped count as reasons to start playing, so a freshly loaded or stopped queue
+		/// starts on the first press; every other state goes to pause.
 		/// </summary>
 		public override void OnClickPlayPause()
 		{
 			if ( axWindowsMediaPlayer.playState == WMPPlayState.wmppsPaused ||
-				axWindowsMediaPlayer.playState == WMPPlayState.wmppsReady )
+				axWindowsMediaPlayer.playState == WMPPlayState.wmppsReady ||
+				axWindowsMediaPlayer.playState == WMPPlayState.wmppsStopped )
 			{
 				axWindowsMediaPlayer.Ctlcontrols.play();
 			}
@@ -439,17 +443,19 @@ namespace AutoTouchDLL
 		private void OnMediaChange(object sender, AxWMPLib._WMPOCXEvents_MediaChangeEvent e)
 		{
 			// Runs on every media change, so an empty or failed currentMedia comes back as a null
-			// cast and the name lookup throws before the null check further down.
+			// cast; with no media there is nothing to show, and the labels stay as they were.
 			IWMPMedia3 _IWMPMedia3 = (IWMPMedia3)axWindowsMediaPlayer.currentMedia;
+			if (_IWMPMedia3 == null)
+				return;
 			labelNowPlayingTitle.Text = _IWMPMedia3.name;
 			labelNowPlayingAlbum.Text = _IWMPMedia3.getItemInfo("WM/AlbumTitle");
 			labelNowPlayingArtist.Text = _IWMPMedia3.getItemInfo("Author");
 			string strPath = _IWMPMedia3.getItemInfo("SourceURL");
 			// Cuts SourceURL back to its folder so cover art is looked up as Folder.jpg beside the
-			// track; a path with no platform separator gives LastIndexOf -1, and Substring then throws
-			// before the try block below is reached.
-			strPath = strPath.Substring(0, strPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
-			string strImagePath = strPath + System.IO.Path.DirectorySeparatorChar + "Folder.jpg";
+			// track; a path with no platform separator, such as a stream's address, has no folder, so
+			// its image path stays null and the try block below clears the picture.
+			int iFolder = strPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+			string strImagePath = iFolder < 0 ? null : strPath.Substring(0, iFolder) + System.IO.Path.DirectorySeparatorChar + "Folder.jpg";
 			string strPicture = "";
 
 			// get the WM/Picture enum for this file, if it exists
@@ -501,6 +507,8 @@ namespace AutoTouchDLL
 			}
 			catch ( System.Exception  )
 			{
+				if (pictureAlbum.Image != null )
+					pictureAlbum.Image.Dispose();
 				pictureAlbum.Image = null;
 			}
 

@@ -222,6 +222,42 @@ namespace AutoTouch.Tests.Music
 		}
 
 		[Fact]
+		public void PlayPauseRestartsAStoppedPlayer()
+		{
+			PlayAlbum(1);
+			_player.Ctlcontrols.stop();
+			_hub.PlayPause();
+			Assert.Equal(WMPPlayState.wmppsPlaying, _player.playState);
+		}
+
+		[Fact]
+		public void MediaChangeWithNoCurrentMediaIsIgnored()
+		{
+			typeof(MusicForm).GetMethod("OnMediaChange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(_music, new object[] { _player, new _WMPOCXEvents_MediaChangeEvent() });
+			Assert.Equal("", Label("labelNowPlayingTitle"));
+		}
+
+		// A streamed item, whose address names no folder.
+		class Stream : IWMPMedia3
+		{
+			public string name { get { return "Radio"; } }
+			public string getItemInfo(string item) { return item == "SourceURL" ? "mms:radio" : ""; }
+			public int getAttributeCountByType(string type, string language) { return 0; }
+			public object getItemInfoByType(string type, string language, int index) { return ""; }
+		}
+
+		[Fact]
+		public void TrackAddressedWithoutAFolderShowsNoCover()
+		{
+			PlayAlbum(1);
+			_player.currentPlaylist.appendItem(new Stream());
+			_hub.PrevTrack();
+			Assert.Equal("Radio", Label("labelNowPlayingTitle"));
+			Assert.Null(((PictureBox) _music.Controls["pictureAlbum"]).Image);
+		}
+
+		[Fact]
 		public void ShuffleFlipsAndShowsItsHighlight()
 		{
 			Func<Color> highlight = () =>
