@@ -368,6 +368,8 @@ namespace AutoTouchDLL
 			set 
 			{
 				this._items = value;
+				// A new list starts on its first page.
+				this._iTop = 0;
 
 				// Clear the selection, but fill the first record if the form is using single select
 				this._hashSelected.Clear();
@@ -388,9 +390,9 @@ namespace AutoTouchDLL
 
 		public int RowCount
 		{
-			// The +1 counts a partly visible last row. Example: height 336, font height 30 gives
-			// 11 + 1 = 12. Uses this control's height, not the panel's.
-			get {return this.Height / this.Font.Height + 1;}
+			// Whole rows of the panel the rows are drawn on, so paging skips none. Example: panel
+			// height 292, font height 30 gives 9.
+			get {return this.panelListbox.ClientSize.Height / this.Font.Height;}
 		}
 		#endregion
 	}

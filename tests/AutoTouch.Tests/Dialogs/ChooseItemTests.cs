@@ -67,5 +67,26 @@ namespace AutoTouch.Tests.Dialogs
 			Assert.Equal(DialogResult.OK, result);
 			Assert.Equal(new[] { "Red" }, Keys(choose.SelectedItems));
 		}
+
+		[Fact]
+		public void PagingShowsEveryRowAndNewItemsStartAtTheTop()
+		{
+			ChooseItem choose = new ChooseItem();
+			choose.Items = Enumerable.Range(0, 40).Select(i => i.ToString()).ToArray();
+			Control panel = DialogDriver.Named(choose, "panelListbox");
+			int top = -1;
+			DialogDriver.Drive(choose, () =>
+			{
+				DialogDriver.Raise(DialogDriver.Named(choose, "pictureBoxDownArrow"), "OnClick", System.EventArgs.Empty);
+				Tap(choose, 0);
+				top = int.Parse(Keys(choose.SelectedItems).Single());
+				choose.Items = new string[] { "All", "Blue", "Red" };
+				Tap(choose, 0);
+				DialogDriver.Press(choose, "Select");
+			});
+			// The first row of the second page is the one just below the first page's last whole row.
+			Assert.Equal(panel.ClientSize.Height / panel.Parent.Font.Height, top);
+			Assert.Equal(new[] { "All" }, Keys(choose.SelectedItems));
+		}
 	}
 }
