@@ -596,7 +596,7 @@ namespace AutoTouchDLL
                 HotSpot hs = hotspots[a.Name];
                 if (hs == null)
                 {
-                    hs = new HotSpot();
+                    hs = new HotSpot(a.Name, new Rectangle());
                     hs.ButtonDownImage = Image.FromFile(a.InnerText);
                     hotspots.Add(hs);
                 }
