@@ -37,6 +37,11 @@ namespace AutoTouchDLL
 				{
 					components.Dispose();
 				}
+				// The arrow images that the constructor loaded.
+				if (pictureBoxUpArrow.Image != null)
+					pictureBoxUpArrow.Image.Dispose();
+				if (pictureboxDownArrow.Image != null)
+					pictureboxDownArrow.Image.Dispose();
 			}
 			base.Dispose( disposing );
 		}
