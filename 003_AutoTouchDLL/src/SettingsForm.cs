@@ -52,6 +52,9 @@ namespace AutoTouchDLL
       }
       catch (Exception ex)
       {
+        ErrorReport dlg = new ErrorReport();
+        dlg.MessageText = "Failed to save the settings.\r\n" + ex.Message;
+        dlg.ShowDialog(this);
       }
     }
     private void LoadFile(string strFile)
@@ -59,9 +62,8 @@ namespace AutoTouchDLL
       try
       {
         IFormatter formatter = new SoapFormatter();
-        Stream stream = new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.None);
-        _settingsData = (SettingsData)formatter.Deserialize(stream);
-        stream.Close();
+        using (Stream stream = new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.None))
+          _settingsData = (SettingsData)formatter.Deserialize(stream);
       }
       catch (Exception ex)
       {
@@ -356,6 +358,11 @@ namespace AutoTouchDLL
     private void buttonCancel_Click(object sender, EventArgs e)
     {
       LoadFile(_controlForm.GetAppDataPath() + "\\Settings.xml");
+      // The sliders told the listeners of each move, so they are told the stored volumes back.
+      volumeMusic.Value = _settingsData.volMusic;
+      volumeNavigation.Value = _settingsData.volNavigation;
+      OnMusicVolumeChange(this, e);
+      OnNavigationVolumeChange(this, e);
       _controlForm.SwitchTo("main");
     }
     private void OnMakeVisible(object sender, EventArgs e)
