@@ -56,6 +56,8 @@ namespace AutoTouchDLL
 
 			// Version of the executing assembly, which replaces the designer text.
 			labelVersion.Text = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+			// Ticks copy _status to the label, so it starts as the designer's loading text.
+			_status = txtStatus.Text;
 
 			UpdateStatusString = new UIThreadDelegate(InnerSetStatusString);
 			CloseWindow = new UIThreadDelegate(InnerCloseWindow);
