@@ -117,7 +117,7 @@ namespace GpsToolsNET {
 
 			bool Parse = false;
 
-			for (short i = 0; i < len; i++) {
+			for (int i = 0; i < len; i++) {
 				// Received byte:
 				sbyte curr = buf[i];
 

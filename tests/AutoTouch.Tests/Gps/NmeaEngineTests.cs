@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
 using GpsToolsNET;
 using Xunit;
 
@@ -114,6 +117,21 @@ namespace AutoTouch.Tests.Gps
             // A line not yet ended gives no sentence.
             parser.Write(new gtString(NmeaFeed.GLL));
             Assert.False(parser.Parse());
+        }
+
+        [Fact]
+        public unsafe void ARawBlockLongerThan32767BytesIsWrittenWhole()
+        {
+            gtNmeaParser parser = new gtNmeaParser();
+            // 580 GGA lines, 38860 bytes, as one large read from a log file.
+            byte[] block = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat(NmeaFeed.Lines(NmeaFeed.GGA), 580)));
+            bool written = false;
+            Thread writer = new Thread(() => { fixed (byte* p = block) written = parser.Write((sbyte*) p, block.Length); });
+            writer.IsBackground = true;
+            writer.Start();
+            Assert.True(writer.Join(5000) && written);
+            Assert.True(parser.Parse());
+            Assert.Equal(NmeaFeed.GGA, parser.ReadSentence().GetSentence().NETGetString());
         }
 
         [Fact]
