@@ -157,9 +157,12 @@ namespace GpsToolsNET {
 				m_satellite_inx++;
 			}
 
-			// Final sentence.
+			// Final sentence. The list stays readable, and the next cycle starts again at message 1
+			// in slot 0.
 			if (m_field_short(p_sentence, 1) == m_next_message) {
 				m_built = true;
+				m_next_message = 1;
+				m_satellite_inx = 0;
 				return true;
 			}
 

@@ -135,6 +135,18 @@ namespace AutoTouch.Tests.Gps
         }
 
         [Fact]
+        public void ASatelliteListIsBuiltAgainWhenTheNextCycleStartsAtMessageOne()
+        {
+            gtSatellites satellites = new gtSatellites();
+            for (int cycle = 0; cycle < 2; cycle++)
+            {
+                Assert.False(satellites.Build(new gtNmeaSentence(new gtString(NmeaFeed.GSV1))));
+                Assert.True(satellites.Build(new gtNmeaSentence(new gtString(NmeaFeed.GSV2))));
+                Assert.Equal(7, satellites.GetCount());
+            }
+        }
+
+        [Fact]
         public void WrappersThrowTheErrorTextOfTheirInternalObject()
         {
             NmeaFeed.Feed(m_engine, NmeaFeed.Lines(NmeaFeed.RMC, NmeaFeed.GSV1, NmeaFeed.GSV2));
