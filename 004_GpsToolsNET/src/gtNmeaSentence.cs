@@ -164,6 +164,9 @@ namespace GpsToolsNET {
 
                 }
                 // This can return null for a field that had no terminator, so callers must check.
+                // A field handed out carries its own reference, as GetSentence's string does.
+                if ( m_fields[ inx-1 ] != null )
+                    m_fields[ inx-1 ].AddRef();
                 return m_fields[ inx-1 ];
             }
             return null ;
@@ -219,8 +222,7 @@ namespace GpsToolsNET {
             {
                 m_cmd_str  = m_data.Mid( 3 , 3 ) ;
             }
-            else
-                m_cmd_str.AddRef();
+            m_cmd_str.AddRef();
             return m_cmd_str;
         }
         

@@ -147,6 +147,18 @@ namespace AutoTouch.Tests.Gps
         }
 
         [Fact]
+        public void FieldAndCommandStringsHandedOutOutliveTheirSentence()
+        {
+            gtNmeaSentence sentence = new gtNmeaSentence(new gtString(NmeaFeed.GGA));
+            gtString field = sentence.GetField(1);
+            gtString command = sentence.GetCmdStr();
+            Assert.Equal(0, sentence.Release());
+            sentence.__dtor();
+            // The caller's reference is the last one left.
+            Assert.Equal(new[] { 0, 0 }, new[] { field.Release(), command.Release() });
+        }
+
+        [Fact]
         public void WrappersThrowTheErrorTextOfTheirInternalObject()
         {
             NmeaFeed.Feed(m_engine, NmeaFeed.Lines(NmeaFeed.RMC, NmeaFeed.GSV1, NmeaFeed.GSV2));
