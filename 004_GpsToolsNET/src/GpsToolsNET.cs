@@ -578,8 +578,8 @@ namespace GpsToolsNET
 								m_pLastSatellites.__dtor();
 						m_pLastSatellites = null;
 						m_pLastSatellites = m_pBuildSatellites;
-						Unlock();
 						m_satellites_event.Set();
+						Unlock();
 					}
 					else
 					{
@@ -637,10 +637,11 @@ namespace GpsToolsNET
 									m_pLastGpsFix.__dtor();
 							m_pLastGpsFix = null;
 							m_pLastGpsFix = fix;
-							// The lock is released before Set, so the woken caller can take it at
-							// once to copy the stored fix.
-							Unlock();
+							// Set comes before the lock is released, so a caller that timed out
+							// cannot release and clear the event in between; the woken caller
+							// takes the lock once it is released to copy the stored fix.
 							m_gps_fix_event.Set();
+							Unlock();
 						}
 						else
 						{
@@ -693,8 +694,8 @@ namespace GpsToolsNET
 								m_pLastMovement.__dtor();
 						m_pLastMovement = null;
 						m_pLastMovement = movement;
-						Unlock();
 						m_movement_event.Set();
+						Unlock();
 					}
 					else
 					{
@@ -737,8 +738,8 @@ namespace GpsToolsNET
 							m_pLastQuality.__dtor();
 					m_pLastQuality = null;
 					m_pLastQuality = quality;
-					Unlock();
 					m_quality_event.Set();
+					Unlock();
 				}
 				else
 				{

@@ -1,8 +1,8 @@
 namespace GpsToolsNET 
 {
 	/// <summary>
-	/// Lock and Unlock are empty, so taking this section gives no mutual exclusion even after
-	/// MakeThreadSafe has been called.
+	/// Lock and Unlock enter and leave a monitor on m_pObject, so one thread at a time holds the
+	/// section; the thread that holds it may take it again.
 	/// </summary>
 	class gtCriticalSection
 	{
@@ -16,12 +16,12 @@ namespace GpsToolsNET
 		
 		public void Lock()
 		{
-
+			System.Threading.Monitor.Enter( m_pObject ) ;
 		}
 
 		public void Unlock()
 		{
-
+			System.Threading.Monitor.Exit( m_pObject ) ;
 		}
 		
 	}
