@@ -402,11 +402,12 @@ namespace GpsToolsNET
                     }
                     else
                     {
-                        // Only lat/lon move here. The grid is not marked dirty, so grid getters
-                        // can return values from the old datum.
+                        // Lat/lon move here, and the grid is marked dirty, so grid getters
+                        // compute it again in the new datum.
                         m_pDatumCalc.ChangeDatum( datum_inx );
                         m_set_lat_dms();
                         m_set_long_dms();
+                        m_grid_dirty = true ;  // grid will need recalc
                     }
                 }
             }
