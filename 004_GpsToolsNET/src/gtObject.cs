@@ -34,15 +34,17 @@ namespace GpsToolsNET
         {
             Lock();
             m_refcnt-- ;
+            // The count is taken under the lock, so another thread's release cannot change it.
+            int refcnt = m_refcnt ;
             // Unlock comes before Close so that Close runs without this object's lock held.
-            if( m_refcnt == 0 )
+            if( refcnt == 0 )
             {
                 Unlock();
                 Close();
             }
             else
                 Unlock();
-            return m_refcnt ;
+            return refcnt ;
         }
         
         /// <summary>
