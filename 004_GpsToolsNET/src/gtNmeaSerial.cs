@@ -138,10 +138,10 @@ namespace GpsToolsNET {
 			for (i = 0; i < len; i++)
 				buf[i] = pString.GetChar(i);
 
-			Write(buf, len);
+			bool written = Write(buf, len);
 			Module.delete(buf);
 
-			return true;
+			return written;
 		}	// Write
 
 		[return: MarshalAs(UnmanagedType.U1)]
