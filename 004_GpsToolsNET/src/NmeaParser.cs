@@ -730,7 +730,6 @@ namespace GpsToolsNET {
             if (!m_disposed) {
                 // The port is closed and the engine released only once, guarded by m_disposed,
                 // because Dispose can be called more than once.
-                base.Dispose(disposing);
                 // This runs before the null test below, so m_pEngine is assumed non-null whenever
                 // m_disposed is false.
                 this.m_pEngine.SetPortEnabled(false);
@@ -742,6 +741,9 @@ namespace GpsToolsNET {
                         m_pEngine.__dtor();
                     m_pEngine = null;
                 }
+                // The handle goes only after the engine thread has ended, so no BeginInvoke of
+                // that thread finds it destroyed.
+                base.Dispose(disposing);
             }
             this.m_disposed = true;
         }
