@@ -848,6 +848,10 @@ namespace GpsToolsNET
 				m_event_end_serial.Set();
 				m_thread_serial.Join();
 				m_thread_serial = null;
+				// Each start makes a new end event, so this one is released once its thread is gone.
+				if (m_event_end_serial.Release() == 0)
+					m_event_end_serial.__dtor();
+				m_event_end_serial = null;
 			};
 			m_release_buffered_objects();
 			return true;

@@ -300,6 +300,9 @@ namespace GpsToolsNET {
 		public void Set() {
 			m_event.Set();
 		}
+		public override void __dtor() {
+			m_event.Close();
+		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool WaitTimeout(Int32 timeout) {
 			// True if signalled within timeout milliseconds, false when the timeout elapses.
