@@ -322,16 +322,16 @@ namespace AutoTouchDLL
 
 					// Slot 0 is kept for "All", so an artist with 3 distinct albums gives an array
 					// of 4 and j starts at 1.
-					string[] certifications = new string[hashTableAlbums.Count + 1];
+					string[] albums = new string[hashTableAlbums.Count + 1];
 					int j = 1;
-					certifications[0] = "All";
-					foreach ( string certification in hashTableAlbums.Keys)
+					albums[0] = "All";
+					foreach ( string album in hashTableAlbums.Keys)
 					{
-						certifications[j++] = certification;
+						albums[j++] = album;
 					}
 
 					ChooseItem formChoose = new ChooseItem();
-					formChoose.Items = certifications;
+					formChoose.Items = albums;
 					if ( formChoose.ShowDialog() == DialogResult.OK )
 					{
 						Hashtable hashTableSelected = formChoose.SelectedItems;
