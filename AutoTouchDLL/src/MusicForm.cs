@@ -402,8 +402,7 @@ namespace AutoTouchDLL
 			// A pop with nothing pushed is ignored rather than throwing from Stack.Pop.
 			if ( _statestack.Count > 0 )
 			{
-				object retval = _statestack.Pop();
-				WMPPlayState s = (WMPPlayState) retval;
+				WMPPlayState s = (WMPPlayState) _statestack.Pop();
 				if ( s == WMPPlayState.wmppsPlaying )
 				{
 					axWindowsMediaPlayer.Ctlcontrols.play();
