@@ -100,7 +100,7 @@ namespace AutoTouchDLL
 
 			// The saved music volume is applied again on each skin change, so the player matches
 			// settings after a re-skin.
-			axWindowsMediaPlayer.settings.volume = (int) _controlForm.formSettings.MusicVolume;
+			axWindowsMediaPlayer.settings.volume = _controlForm.formSettings.MusicVolume;
 			ResumeLayout();
 		}
 
