@@ -536,7 +536,7 @@ namespace AutoTouchDLL
 
 		private void OnPlayStateChange(object sender, AxWMPLib._WMPOCXEvents_PlayStateChangeEvent e)
 		{
-			if ( e.newState == 2)
+			if ( e.newState == (int) WMPPlayState.wmppsPaused)
 			{
 			}
 		}
