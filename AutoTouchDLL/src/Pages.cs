@@ -48,7 +48,7 @@ namespace AutoTouchDLL
 		/// Capacity grows by ten each time it runs out, so adding the eleventh page copies ten into
 		/// twenty slots.
 		/// </summary>
-		public int Add(Page hsd)
+		public int Add(Page page)
 		{
 			if (_count >= _rgPage.Length)
 			{
@@ -56,7 +56,7 @@ namespace AutoTouchDLL
 				_rgPage.CopyTo(rgNew, 0);
 				_rgPage = rgNew;
 			}
-			_rgPage[_count] = hsd;
+			_rgPage[_count] = page;
 
 			// Returns the index the page was stored at, then counts it.
 			return _count++;
