@@ -324,15 +324,15 @@ namespace AutoTouchDLL
         /// </summary>
         public void VolumeUp()
         {
-            bool b = false;
+            bool mute = false;
             byte volume = 0;
-            _soundplayer.GetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, ref volume, ref b);
+            _soundplayer.GetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, ref volume, ref mute);
             // Steps of 5 on a byte scale: 249 becomes 254, and from 250 upward nothing changes, so
             // the byte never wraps past 255.
             if (volume < 250)
             {
                 volume += 5;
-                _soundplayer.SetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, volume, b);
+                _soundplayer.SetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, volume, mute);
             }
         }
 
@@ -341,15 +341,15 @@ namespace AutoTouchDLL
         /// </summary>
         public void VolumeDown()
         {
-            bool b = false;
+            bool mute = false;
             byte volume = 0;
-            _soundplayer.GetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, ref volume, ref b);
+            _soundplayer.GetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, ref volume, ref mute);
             // From 6 it drops to 1, and at 5 or below nothing changes, so this method never takes
             // the volume to 0.
             if (volume > 5)
             {
                 volume -= 5;
-                _soundplayer.SetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, volume, b);
+                _soundplayer.SetVolume(SoundPlayer.ComponentType.DST_SPEAKERS, volume, mute);
             }
         }
         #endregion
