@@ -44,7 +44,7 @@ using System.Runtime.InteropServices;
         /// <summary>
         /// Last handle given out by gtHandle.CreateNewHandle.
         /// </summary>
-        public static int dh = 0;
+        public static int last_handle = 0;
 
         /// <summary>
         /// Raw buffers of size bytes from the unmanaged heap, for the C++ new and delete; delete of

@@ -9,8 +9,8 @@ namespace GpsToolsNET
         /// </summary>
         public static int CreateNewHandle()
         {
-            Module.dh++;
-            return Module.dh;
+            Module.last_handle++;
+            return Module.last_handle;
         }
     }
 } 
