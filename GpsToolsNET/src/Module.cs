@@ -76,48 +76,48 @@ using System.Runtime.InteropServices;
         /// SetLastError is set, the cause can be read with Marshal.GetLastWin32Error.
         /// </summary>
         [DllImport("kernel32", EntryPoint="PurgeComm", SetLastError=true)]
-        public static extern bool PurgeCommXP(int __unnamed000, int __unnamed001);
+        public static extern bool PurgeCommXP(int handle, int flag);
 
         [DllImport("coredll", EntryPoint="PurgeComm", SetLastError=true)]
-        public static extern bool PurgeCommCE(int __unnamed000, int __unnamed001);
+        public static extern bool PurgeCommCE(int handle, int flag);
 
         [DllImport("kernel32", EntryPoint="EscapeCommFunction", SetLastError=true)]
-        public static extern bool EscapeCommFunctionXP(int __unnamed000, int __unnamed001);
+        public static extern bool EscapeCommFunctionXP(int handle, int func);
 
         [DllImport("coredll", EntryPoint="EscapeCommFunction", SetLastError=true)]
-        public static extern bool EscapeCommFunctionCE(int __unnamed000, int __unnamed001);
+        public static extern bool EscapeCommFunctionCE(int handle, int func);
 
         /// <summary>
         /// The COMMTIMEOUTS pointer must refer to pinned or stack memory for the whole call, which
         /// is why these imports are unsafe.
         /// </summary>
         [DllImport("kernel32", EntryPoint="SetCommTimeouts", SetLastError=true)]
-        public static extern unsafe bool SetCommTimeoutsXP(int __unnamed000, COMMTIMEOUTS* __unnamed001);
+        public static extern unsafe bool SetCommTimeoutsXP(int handle, COMMTIMEOUTS* timeouts);
 
         [DllImport("coredll", EntryPoint="SetCommTimeouts", SetLastError=true)]
-        public static extern unsafe bool SetCommTimeoutsCE(int __unnamed000, COMMTIMEOUTS* __unnamed001);
+        public static extern unsafe bool SetCommTimeoutsCE(int handle, COMMTIMEOUTS* timeouts);
 
         [DllImport("kernel32", EntryPoint="GetCommTimeouts", SetLastError=true)]
-        public static extern unsafe bool GetCommTimeoutsXP(int __unnamed000, COMMTIMEOUTS* __unnamed001);
+        public static extern unsafe bool GetCommTimeoutsXP(int handle, COMMTIMEOUTS* timeouts);
 
         [DllImport("coredll", EntryPoint="GetCommTimeouts", SetLastError=true)]
-        public static extern unsafe bool GetCommTimeoutsCE(int __unnamed000, COMMTIMEOUTS* __unnamed001);
+        public static extern unsafe bool GetCommTimeoutsCE(int handle, COMMTIMEOUTS* timeouts);
 
         /// <summary>
         /// The DCB is read with GetCommState, changed, and written back, so that fields the caller
         /// does not touch keep the driver's current values.
         /// </summary>
         [DllImport("kernel32", EntryPoint="SetCommState", SetLastError=true)]
-        public static extern unsafe bool SetCommStateXP(int __unnamed000, DCB* __unnamed001);
+        public static extern unsafe bool SetCommStateXP(int handle, DCB* dcb);
 
         [DllImport("coredll", EntryPoint="SetCommState", SetLastError=true)]
-        public static extern unsafe bool SetCommStateCE(int __unnamed000, DCB* __unnamed001);
+        public static extern unsafe bool SetCommStateCE(int handle, DCB* dcb);
 
         [DllImport("kernel32", EntryPoint="GetCommState", SetLastError=true)]
-        public static extern unsafe bool GetCommStateXP(int __unnamed000, DCB* __unnamed001);
+        public static extern unsafe bool GetCommStateXP(int handle, DCB* dcb);
 
         [DllImport("coredll", EntryPoint="GetCommState", SetLastError=true)]
-        public static extern unsafe bool GetCommStateCE(int __unnamed000, DCB* __unnamed001);
+        public static extern unsafe bool GetCommStateCE(int handle, DCB* dcb);
 
         /// <summary>
         /// Returns nonzero on success. The count actually written is stored through the int pointer
@@ -140,10 +140,10 @@ using System.Runtime.InteropServices;
         public static extern unsafe int ReadFileCE(int handle, sbyte* bytes, int numBytesToRead, int* numBytesRead, void* overlapped);
 
         [DllImport("kernel32", EntryPoint="CloseHandle", SetLastError=true)]
-        public static extern bool CloseHandleXP(int __unnamed000);
+        public static extern bool CloseHandleXP(int handle);
 
         [DllImport("coredll", EntryPoint="CloseHandle", SetLastError=true)]
-        public static extern bool CloseHandleCE(int __unnamed000);
+        public static extern bool CloseHandleCE(int handle);
 
         /// <summary>
         /// Only a CE binding is declared. It counts milliseconds since boot and wraps after about
