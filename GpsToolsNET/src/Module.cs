@@ -127,7 +127,7 @@ using System.Runtime.InteropServices;
         public static extern unsafe int WriteFileXP(int handle, sbyte* bytes, int numBytesToWrite, int* numBytesWritten, void* overlapped);
 
         [DllImport("coredll", EntryPoint="WriteFile", SetLastError=true)]
-        public static extern unsafe int WriteFileCE(int handle, sbyte* bytes, int numBytesToRead, int* numBytesWritten, void* overlapped);
+        public static extern unsafe int WriteFileCE(int handle, sbyte* bytes, int numBytesToWrite, int* numBytesWritten, void* overlapped);
 
         /// <summary>
         /// ReadFile can return success with zero bytes read when the port's timeouts expire.
