@@ -1033,20 +1033,20 @@ namespace GpsToolsNET
 			get
 			{
 				System.DateTime result;
-				gtDate dtate;
-				dtate = m_pNmeaRMC.GetUTC();
+				gtDate date;
+				date = m_pNmeaRMC.GetUTC();
 				m_check_err();
 				// A year of 0 means the sentence carried no date, so only the time is returned on
 				// 1 January of year 1.
-				if (dtate.Year != 0)
+				if (date.Year != 0)
 				{
 					System.DateTime d;
 					// if year is not zero a date value was set, so package it.
 					d = new System.DateTime();
-					d = new System.DateTime((int) dtate.Year, (int) dtate.Month, (int) dtate.Day, (int) dtate.Hour, (int) dtate.Minute, (int) dtate.Second, (int) dtate.MilliSecond);
+					d = new System.DateTime((int) date.Year, (int) date.Month, (int) date.Day, (int) date.Hour, (int) date.Minute, (int) date.Second, (int) date.MilliSecond);
 					return d;
 				};
-				result = new System.DateTime(0001,0001,0001,(int) dtate.Hour, (int) dtate.Minute, (int) dtate.Second, (int) dtate.MilliSecond);
+				result = new System.DateTime(0001,0001,0001,(int) date.Hour, (int) date.Minute, (int) date.Second, (int) date.MilliSecond);
 				return result;
 			}
 		}

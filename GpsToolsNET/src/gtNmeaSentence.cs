@@ -121,13 +121,13 @@ namespace GpsToolsNET {
                             sbyte pLen = 0 ;
                             
                             // get length of field
-                            int n2 = ( int ) ptr;
+                            int start = ( int ) ptr;
                             // A comma at the very end leaves this field null, as does a field with
                             // no '*' or ',' after it.
-                            if ( n2 < srcLen) 
+                            if ( start < srcLen) 
                             {
                                 bool found = false ;
-                                n = n2;
+                                n = start;
                                 do
                                 {
                                     // get char
@@ -182,26 +182,26 @@ namespace GpsToolsNET {
         {
             
             short ptr;
-            uint a;
+            uint remaining;
             
             // return current count if not zero
             m_clear_err();
             if ( m_count == 0  )
             {
-                short zsrcLen = this.m_data.Len();
-                if ( 0 < zsrcLen )
+                short srcLen = this.m_data.Len();
+                if ( 0 < srcLen )
                 {
                     ptr = 0;
-                    a = (uint)zsrcLen ;
+                    remaining = (uint)srcLen ;
                     do
                     {
                         if ( m_data.GetChar( ptr ) == ','  )
                             m_count++;
                         
                         ptr++ ;
-                        a -- ;
+                        remaining -- ;
                     }
-                    while ( a > 0 );
+                    while ( remaining > 0 );
                 }
             }
            

@@ -196,21 +196,21 @@ namespace GpsToolsNET {
 		public unsafe bool Flush() {
 			m_clear_err();
 
-			gtEvent event1 = new gtEvent();
+			gtEvent wait_event = new gtEvent();
 			Lock();
 			// Waits in 200 ms steps until the queue is drained; the lock is released while waiting
 			// so the drainer can run.
 			if (m_write_buf != null) {
 				do {
 					Unlock();
-					event1.WaitTimeout(200);
+					wait_event.WaitTimeout(200);
 					Lock();
 				} while (m_write_buf != null);
 			}
 			Unlock();
 			// Has no timeout: with the port stalled and the queue never emptied, this never
 			// returns.
-			event1.__dtor();
+			wait_event.__dtor();
 
 			return true;
 		}	// Flush

@@ -23,24 +23,24 @@ namespace GpsToolsNET {
                 this.m_err_desc = Module.ERRMSG_INVALID_ARGUMENT;
                 return 0;
             }
-            double d = 0;
+            double speed = 0;
             switch (frm) {
                 case 0:
-                    d = this.m_ground_speed;
+                    speed = this.m_ground_speed;
                     break;
                 case 1:
                     // The factors suggest m_ground_speed is stored in knots; for example, 10 knots
                     // gives about 5.144 for case 1, 18.52 for case 2 and 11.508 for case 3.
-                    d = this.m_ground_speed * 0.51444341959472;
+                    speed = this.m_ground_speed * 0.51444341959472;
                     break;
                 case 2:
-                    d = this.m_ground_speed * 1.85199631054099;
+                    speed = this.m_ground_speed * 1.85199631054099;
                     break;
                 case 3:
-                    d = this.m_ground_speed * 1.1507771555;
+                    speed = this.m_ground_speed * 1.1507771555;
                     break;
             }
-            return d;
+            return speed;
         }
 
         /// <summary>
