@@ -1043,10 +1043,10 @@ namespace GpsToolsNET
 					System.DateTime d;
 					// if year is not zero a date value was set, so package it.
 					d = new System.DateTime();
-					d = new System.DateTime((int) date.Year, (int) date.Month, (int) date.Day, (int) date.Hour, (int) date.Minute, (int) date.Second, (int) date.MilliSecond);
+					d = new System.DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second, date.MilliSecond);
 					return d;
 				};
-				result = new System.DateTime(0001,0001,0001,(int) date.Hour, (int) date.Minute, (int) date.Second, (int) date.MilliSecond);
+				result = new System.DateTime(0001,0001,0001,date.Hour, date.Minute, date.Second, date.MilliSecond);
 				return result;
 			}
 		}

@@ -88,7 +88,7 @@ namespace GpsToolsNET {
 		public Int16 GetCount() {
 			m_clear_err();
 
-			return (Int16) m_sat_count;
+			return m_sat_count;
 		}	// GetCount
 
 		// -------------------------
@@ -113,7 +113,7 @@ namespace GpsToolsNET {
 			if (pField == null)
 				return 0;
 
-			return (Int16) pField.ToShort();
+			return pField.ToShort();
 		}	// m_field_short
 
 		// -------------------------

@@ -163,14 +163,14 @@ namespace GpsToolsNET {
 			int number0, number1;
 			// Only uppercase hex digits decode correctly; lowercase ones give a wrong value.
 			if (m_buf[idx0] >= '0' && m_buf[idx0] <= '9')
-				number0 = (int)(m_buf[idx0] - '0');
+				number0 = m_buf[idx0] - '0';
 			else
-				number0 = (int)(m_buf[idx0] - 'A' + 10);
+				number0 = m_buf[idx0] - 'A' + 10;
 
 			if (m_buf[idx1] >= '0' && m_buf[idx1] <= '9')
-				number1 = (int)(m_buf[idx1] - '0');
+				number1 = m_buf[idx1] - '0';
 			else
-				number1 = (int)(m_buf[idx1] - 'A' + 10);
+				number1 = m_buf[idx1] - 'A' + 10;
 
 			if (checksum == (sbyte)(number0 * 16 + number1))
 				return true;

@@ -121,7 +121,7 @@ namespace GpsToolsNET {
                             sbyte pLen = 0 ;
                             
                             // get length of field
-                            int start = ( int ) ptr;
+                            int start = ptr;
                             // A comma at the very end leaves this field null, as does a field with
                             // no '*' or ',' after it.
                             if ( start < srcLen) 

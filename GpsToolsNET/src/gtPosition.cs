@@ -742,7 +742,7 @@ namespace GpsToolsNET
             // The tiny epsilon stops values like 29.9999999999 from truncating to one degree too
             // low.
             m_lat_degrees = ( short ) ( temp + 0.00000000005 );
-            m_lat_minutes = ( short ) ( (temp-(double)(m_lat_degrees)) * 60.0 + 0.00000000005) ;
+            m_lat_minutes = ( short ) ( (temp-m_lat_degrees) * 60.0 + 0.00000000005) ;
             m_lat_seconds = temp * 3600.0 - m_lat_degrees * 3600.0 - m_lat_minutes * 60.0 ;
             m_lat_seconds += 0.0005 ;
             m_lat_seconds = ( int ) ( m_lat_seconds * 1000.0 ) * 0.001 ; // round to ms
