@@ -158,7 +158,6 @@ namespace GpsToolsNET
 		}
 		public unsafe void SetBaudRate(int baud_rate)
 		{
-			int rate;
 			m_clear_err();
 			// Port 0 or baud 0 means auto-detect; while that mode runs with the port open, the
 			// baud rate cannot be changed.
@@ -166,8 +165,7 @@ namespace GpsToolsNET
 				m_set_err(10006, Module.ERRMSG_AUTODETECT_MODE_NOT_ALLOWED);
 			else
 			{
-				rate = baud_rate;
-				switch(rate)
+				switch(baud_rate)
 				{
 					// 0 is accepted alongside the standard rates and selects auto-detect.
 					case 0:
@@ -954,12 +952,10 @@ namespace GpsToolsNET
 		private gtNmeaSentence m_pNmeaSentence;
 		public string Fields(short Index)
 		{
-			string result;
 			gtString str;
 			str = m_pNmeaSentence.GetField(Index);
 			m_check_error();
-			result = str.NETGetString();
-			return result;
+			return str.NETGetString();
 		}
 		public short FieldsCount
 		{
@@ -974,24 +970,20 @@ namespace GpsToolsNET
 		{
 			get
 			{
-				string result;
 				gtString str;
 				str = m_pNmeaSentence.GetCmdStr();
 				m_check_error();
-				result = str.NETGetString();
-				return result;
+				return str.NETGetString();
 			}
 		}
 		public string Sentence
 		{
 			get
 			{
-				string result;
 				gtString str;
 				str = m_pNmeaSentence.GetSentence();
 				m_check_error();
-				result = str.NETGetString();
-				return result;
+				return str.NETGetString();
 			}
 		}
 		internal NmeaSentence(gtNmeaSentence sentence)
@@ -1032,7 +1024,6 @@ namespace GpsToolsNET
 		{
 			get
 			{
-				System.DateTime result;
 				gtDate date;
 				date = m_pNmeaRMC.GetUTC();
 				m_check_err();
@@ -1040,14 +1031,10 @@ namespace GpsToolsNET
 				// 1 January of year 1.
 				if (date.Year != 0)
 				{
-					System.DateTime d;
 					// if year is not zero a date value was set, so package it.
-					d = new System.DateTime();
-					d = new System.DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second, date.MilliSecond);
-					return d;
+					return new System.DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second, date.MilliSecond);
 				};
-				result = new System.DateTime(0001,0001,0001,date.Hour, date.Minute, date.Second, date.MilliSecond);
-				return result;
+				return new System.DateTime(0001,0001,0001,date.Hour, date.Minute, date.Second, date.MilliSecond);
 			}
 		}
 		public double Heading

@@ -199,8 +199,7 @@ namespace GpsToolsNET {
 			set {
 				// The zone text must be numeric; Convert.ToInt16 throws FormatException or
 				// OverflowException before the position is touched.
-				short shortValue = Convert.ToInt16(value);
-				m_gtPosition.SetZoneInt(shortValue);
+				m_gtPosition.SetZoneInt(Convert.ToInt16(value));
 
 				m_check_error();
 			}
