@@ -526,7 +526,7 @@ namespace GpsToolsNET
 
                 }
                 else
-                if( m_pDatumCalc.gridInx == 31)
+                if( m_pDatumCalc.gridInx == gtDatumCalc.GRID_SPCS83)
                 {
                     
                     // Grids 30 and 31 accept only zone numbers their index lookups know. They do
@@ -543,7 +543,7 @@ namespace GpsToolsNET
                     }
                 }
                 else
-                if( m_pDatumCalc.gridInx == 30)
+                if( m_pDatumCalc.gridInx == gtDatumCalc.GRID_SPCS27)
                 {
                     
                     if( m_pDatumCalc.GetSpcs27Inx(zone) == -1)
