@@ -273,7 +273,6 @@ namespace GpsToolsNET {
             }
 
             m_fields = null ;
-            m_fields = null ;
             m_count = 0 ;
         }
 
