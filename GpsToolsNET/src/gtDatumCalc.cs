@@ -379,8 +379,7 @@ namespace GpsToolsNET
         {																
             double a, sinphi; 
             sinphi = Math.Sin(lat);
-            a      = Math.Sin(lat);
-            a = Math.Pow((1 - sinphi * e)/(a * e + 1), e*0.5);  
+            a = Math.Pow((1 - sinphi * e)/(sinphi * e + 1), e*0.5);  
             return(Math.Tan(Math.PI / 4 - lat*0.5) / a);  
         }																
 
