@@ -532,7 +532,7 @@ namespace ATMapPoint
 							}
 							else
 							{
-								MapPoint.Pushpin myPush = axMappointControl.ActiveMap.AddPushpin(location, location.Name) as Pushpin;
+								MapPoint.Pushpin myPush = axMappointControl.ActiveMap.AddPushpin(location, location.Name);
 								myPush.Highlight = true;
 								myPush.Name = "Found A";
 					
@@ -574,9 +574,9 @@ namespace ATMapPoint
 					MapPoint.Pushpin myPush;
 					lock(axMappointControl)
 					{
-						loc = axMappointControl.ActiveMap.GetLocation(fav.lattitude, fav.longtitude, 0) as MapPoint.Location;
+						loc = axMappointControl.ActiveMap.GetLocation(fav.lattitude, fav.longtitude, 0);
 						loc.GoTo();
-						myPush = axMappointControl.ActiveMap.AddPushpin(loc, fav.strName) as Pushpin;
+						myPush = axMappointControl.ActiveMap.AddPushpin(loc, fav.strName);
 						myPush.Highlight=true;
 						myPush.Name = fav.strName;
 						if (null != loc)
@@ -628,9 +628,9 @@ namespace ATMapPoint
 						this._directions=null;
 						if (null != destination && null!= pushpinCurrentLocation )
 						{
-							MapPoint.Location start = axMappointControl.ActiveMap.GetLocation(this.dLat, this.dLong, this.dAlt) as MapPoint.Location;
+							MapPoint.Location start = axMappointControl.ActiveMap.GetLocation(this.dLat, this.dLong, this.dAlt);
 							if (null == pushpinStart)
-								pushpinStart = axMappointControl.ActiveMap.AddPushpin(start, "Start") as Pushpin;
+								pushpinStart = axMappointControl.ActiveMap.AddPushpin(start, "Start");
 							else
 								pushpinStart.Location = start;
 						
@@ -1060,12 +1060,12 @@ namespace ATMapPoint
 					//
 					lock(axMappointControl)
 					{
-						MapPoint.Location location = axMappointControl.ActiveMap.GetLocation(dLat, dLong, dAlt) as MapPoint.Location;
+						MapPoint.Location location = axMappointControl.ActiveMap.GetLocation(dLat, dLong, dAlt);
 						if (null!=pushpinCurrentLocation)
 							pushpinCurrentLocation.Location = location;
 						else
 						{ 
-							pushpinCurrentLocation = axMappointControl.ActiveMap.AddPushpin( location, "me" ) as Pushpin;
+							pushpinCurrentLocation = axMappointControl.ActiveMap.AddPushpin( location, "me" );
 							MakeRoute();
 						}
 
