@@ -751,10 +751,10 @@ namespace ATMapPoint
 			dblLat = 90 - (180 * (objMap.Distance(locNorthPole, locX)/dblHalfEarth));
 			
 			double Distance;
-			double dLon;
+			double dLatRad;
 			Distance = objMap.Distance(objMap.GetLocation(dblLat,0,0), locX);
-			dLon = dblLat / 180*Math.PI;
-			dblLon = 180*Math.Acos((Math.Cos(Distance*2*Math.PI/(2* dblHalfEarth))-Math.Sin(dLon)*Math.Sin(dLon))/(Math.Cos(dLon)*Math.Cos(dLon)))/Math.PI;
+			dLatRad = dblLat / 180*Math.PI;
+			dblLon = 180*Math.Acos((Math.Cos(Distance*2*Math.PI/(2* dblHalfEarth))-Math.Sin(dLatRad)*Math.Sin(dLatRad))/(Math.Cos(dLatRad)*Math.Cos(dLatRad)))/Math.PI;
 			if (objMap.Distance(locSantaCruz, locX) < dblQuarterEarth)
 				dblLon = -dblLon;
 			
