@@ -1015,8 +1015,8 @@ namespace ATMapPoint
 										msg.Append(" ");
 									}
 									_controlForm.PushPause();
-									uint ui;
-									_voice.Speak(msg.ToString(), 0, out ui);
+									uint uStreamNumber;
+									_voice.Speak(msg.ToString(), 0, out uStreamNumber);
 									_controlForm.PopPause();
 								}
 							}
@@ -1093,8 +1093,8 @@ namespace ATMapPoint
 				lock(this)
 				{
 					labelSpeed.Text = objMove.Speed(3).ToString("0.0mph");
-					double dd = Math.Abs(transformableImage.Angle - (360 - objMove.Heading));
-					if ( bUseWindowRotation && dd > 3 && objMove.Speed(3) > 2)
+					double dAngleDiff = Math.Abs(transformableImage.Angle - (360 - objMove.Heading));
+					if ( bUseWindowRotation && dAngleDiff > 3 && objMove.Speed(3) > 2)
 					{
 						transformableImage.Angle = 360- (int)objMove.Heading ;
 					}
@@ -1412,8 +1412,8 @@ namespace ATMapPoint
 		private void OnNavigationChange( object sender, int newVolume )
 		{
 			_voice.SetVolume((ushort)newVolume);
-			uint hr;
-			_voice.Speak("Sample voice", 0, out hr);
+			uint uStreamNumber;
+			_voice.Speak("Sample voice", 0, out uStreamNumber);
 		}
 	}
 }
