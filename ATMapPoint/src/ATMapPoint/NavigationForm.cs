@@ -715,9 +715,7 @@ namespace ATMapPoint
 		{
 			foreach (MapPoint.Direction _dir in directions)
 			{
-				string _Instruction;
-				_Instruction = _dir.Instruction;
-				System.Diagnostics.Debug.WriteLine(_Instruction);
+				System.Diagnostics.Debug.WriteLine(_dir.Instruction);
 			}
 		}
 
@@ -1327,8 +1325,7 @@ namespace ATMapPoint
 				{
 					foreach(XmlAttribute attr in node.Attributes)
 					{
-						string s = attr.Name.ToUpper();
-						switch(s)
+						switch(attr.Name.ToUpper())
 						{
 							case "STRAIGHT":
 								this.fileNavStraightArrow = attr.InnerText;
