@@ -185,7 +185,7 @@ namespace AutoTouch
 			{
 				// The error code is read but not used; a failed hibernate leaves the screen
 				// running.
-				int x = Marshal.GetLastWin32Error();
+				int lastError = Marshal.GetLastWin32Error();
 			}
 		}
 
