@@ -90,7 +90,7 @@ namespace GpsToolsNET
 		/// Ends the serial thread if it runs and frees the serial layer, the parser and every
 		/// value held.
 		/// </summary>
-		public override void __dtor()
+		public override void Destroy()
 		{
 			if (m_port_enabled != 0)
 			{
@@ -99,15 +99,15 @@ namespace GpsToolsNET
 			};
 			if (m_pNmeaSerial != null)
 				if (m_pNmeaSerial.Release() == 0)
-					m_pNmeaSerial.__dtor();
+					m_pNmeaSerial.Destroy();
 			m_pNmeaSerial = null;
 			if (m_pNmeaParser != null)
 				if (m_pNmeaParser.Release() == 0)
-					m_pNmeaParser.__dtor();
+					m_pNmeaParser.Destroy();
 			m_pNmeaParser = null;
 			if (m_pBuildSatellites != null)
 				if (m_pBuildSatellites.Release() == 0)
-					m_pBuildSatellites.__dtor();
+					m_pBuildSatellites.Destroy();
 			m_pBuildSatellites = null;
 			m_release_buffered_objects();
 		}
@@ -139,7 +139,7 @@ namespace GpsToolsNET
 					// callback that kept it holds its own reference.
 					if (sentence != null)
 						if (sentence.Release() == 0)
-							sentence.__dtor();
+							sentence.Destroy();
 				} while(m_pNmeaParser.Parse() != false);
 			};
 			return true;
@@ -295,7 +295,7 @@ namespace GpsToolsNET
 				};
 				if (m_gps_fix_event != null)
 					if (m_gps_fix_event.Release() == 0)
-						m_gps_fix_event.__dtor();
+						m_gps_fix_event.Destroy();
 				// Once cleared, the serial thread stores values without signalling, so a late Set
 				// never reaches a released event.
 				m_gps_fix_event = null;
@@ -341,7 +341,7 @@ namespace GpsToolsNET
 				};
 				if (m_satellites_event != null)
 					if (m_satellites_event.Release() == 0)
-						m_satellites_event.__dtor();
+						m_satellites_event.Destroy();
 				m_satellites_event = null;
 				Unlock();
 			}
@@ -385,7 +385,7 @@ namespace GpsToolsNET
 				};
 				if (m_movement_event != null)
 					if (m_movement_event.Release() == 0)
-						m_movement_event.__dtor();
+						m_movement_event.Destroy();
 				m_movement_event = null;
 				Unlock();
 			}
@@ -429,7 +429,7 @@ namespace GpsToolsNET
 				};
 				if (m_quality_event != null)
 					if (m_quality_event.Release() == 0)
-						m_quality_event.__dtor();
+						m_quality_event.Destroy();
 				m_quality_event = null;
 				Unlock();
 			}
@@ -480,7 +480,7 @@ namespace GpsToolsNET
 					m_copy_err(license);
 				if (license != null)
 					if (license.Release() == 0)
-						license.__dtor();
+						license.Destroy();
 			};
 			return m_license_valid;
 		}
@@ -573,7 +573,7 @@ namespace GpsToolsNET
 							m_pBuildSatellites.AddRef();
 						if (m_pLastSatellites != null)
 							if (m_pLastSatellites.Release() == 0)
-								m_pLastSatellites.__dtor();
+								m_pLastSatellites.Destroy();
 						m_pLastSatellites = null;
 						m_pLastSatellites = m_pBuildSatellites;
 						m_satellites_event.Set();
@@ -585,7 +585,7 @@ namespace GpsToolsNET
 							m_pBuildSatellites.AddRef();
 						if (m_pLastSatellites != null)
 							if (m_pLastSatellites.Release() == 0)
-								m_pLastSatellites.__dtor();
+								m_pLastSatellites.Destroy();
 						m_pLastSatellites = null;
 						m_pLastSatellites = m_pBuildSatellites;
 						Unlock();
@@ -595,7 +595,7 @@ namespace GpsToolsNET
 				// dropped so the next sentence starts a fresh list.
 				if (m_pBuildSatellites != null)
 					if (m_pBuildSatellites.Release() == 0)
-						m_pBuildSatellites.__dtor();
+						m_pBuildSatellites.Destroy();
 				m_pBuildSatellites = null;
 			};
 		}
@@ -632,7 +632,7 @@ namespace GpsToolsNET
 								fix.AddRef();
 							if (m_pLastGpsFix != null)
 								if (m_pLastGpsFix.Release() == 0)
-									m_pLastGpsFix.__dtor();
+									m_pLastGpsFix.Destroy();
 							m_pLastGpsFix = null;
 							m_pLastGpsFix = fix;
 							// Set comes before the lock is released, so a caller that timed out
@@ -652,7 +652,7 @@ namespace GpsToolsNET
 							fix.AddRef();
 						if (m_pLastGpsFix != null)
 							if (m_pLastGpsFix.Release() == 0)
-								m_pLastGpsFix.__dtor();
+								m_pLastGpsFix.Destroy();
 						m_pLastGpsFix = null;
 						m_pLastGpsFix = fix;
 						Unlock();
@@ -663,7 +663,7 @@ namespace GpsToolsNET
 			// balancing its creation.
 			if (fix != null)
 				if (fix.Release() == 0)
-					fix.__dtor();
+					fix.Destroy();
 		}
 		private void m_Movement(gtNmeaSentence p_sentence)
 		{
@@ -689,7 +689,7 @@ namespace GpsToolsNET
 							movement.AddRef();
 						if (m_pLastMovement != null)
 							if (m_pLastMovement.Release() == 0)
-								m_pLastMovement.__dtor();
+								m_pLastMovement.Destroy();
 						m_pLastMovement = null;
 						m_pLastMovement = movement;
 						m_movement_event.Set();
@@ -701,7 +701,7 @@ namespace GpsToolsNET
 							movement.AddRef();
 						if (m_pLastMovement != null)
 							if (m_pLastMovement.Release() == 0)
-								m_pLastMovement.__dtor();
+								m_pLastMovement.Destroy();
 						m_pLastMovement = null;
 						m_pLastMovement = movement;
 						Unlock();
@@ -710,7 +710,7 @@ namespace GpsToolsNET
 			};
 			if (movement != null)
 				if (movement.Release() == 0)
-					movement.__dtor();
+					movement.Destroy();
 		}
 		private void m_Quality(gtNmeaSentence p_sentence)
 		{
@@ -733,7 +733,7 @@ namespace GpsToolsNET
 						quality.AddRef();
 					if (m_pLastQuality != null)
 						if (m_pLastQuality.Release() == 0)
-							m_pLastQuality.__dtor();
+							m_pLastQuality.Destroy();
 					m_pLastQuality = null;
 					m_pLastQuality = quality;
 					m_quality_event.Set();
@@ -745,7 +745,7 @@ namespace GpsToolsNET
 						quality.AddRef();
 					if (m_pLastQuality != null)
 						if (m_pLastQuality.Release() == 0)
-							m_pLastQuality.__dtor();
+							m_pLastQuality.Destroy();
 					m_pLastQuality = null;
 					m_pLastQuality = quality;
 					Unlock();
@@ -753,7 +753,7 @@ namespace GpsToolsNET
 			};
 			if (quality != null)
 				if (quality.Release() == 0)
-					quality.__dtor();
+					quality.Destroy();
 		}
 		private void m_ComStatus(gtComStatus status)
 		{
@@ -798,7 +798,7 @@ namespace GpsToolsNET
 							m_ComStatus(status);
 							if (status != null)
 								if (status.Release() == 0)
-									status.__dtor();
+									status.Destroy();
 						};
 						break;
 					case 3:
@@ -809,7 +809,7 @@ namespace GpsToolsNET
 							m_ComStatus(status);
 							if (status != null)
 								if (status.Release() == 0)
-									status.__dtor();
+									status.Destroy();
 						};
 						break;
 					case 4:
@@ -821,7 +821,7 @@ namespace GpsToolsNET
 						m_raise_nmea_events(sentence);
 						if (sentence != null)
 							if (sentence.Release() == 0)
-								sentence.__dtor();
+								sentence.Destroy();
 						break;
 				}
 			};
@@ -848,7 +848,7 @@ namespace GpsToolsNET
 				m_thread_serial = null;
 				// Each start makes a new end event, so this one is released once its thread is gone.
 				if (m_event_end_serial.Release() == 0)
-					m_event_end_serial.__dtor();
+					m_event_end_serial.Destroy();
 				m_event_end_serial = null;
 			};
 			m_release_buffered_objects();
@@ -860,19 +860,19 @@ namespace GpsToolsNET
 			Lock();
 			if (m_pLastGpsFix != null)
 				if (m_pLastGpsFix.Release() == 0)
-					m_pLastGpsFix.__dtor();
+					m_pLastGpsFix.Destroy();
 			m_pLastGpsFix = null;
 			if (m_pLastMovement != null)
 				if (m_pLastMovement.Release() == 0)
-					m_pLastMovement.__dtor();
+					m_pLastMovement.Destroy();
 			m_pLastMovement = null;
 			if (m_pLastSatellites != null)
 				if (m_pLastSatellites.Release() == 0)
-					m_pLastSatellites.__dtor();
+					m_pLastSatellites.Destroy();
 			m_pLastSatellites = null;
 			if (m_pLastQuality != null)
 				if (m_pLastQuality.Release() == 0)
-					m_pLastQuality.__dtor();
+					m_pLastQuality.Destroy();
 			m_pLastQuality = null;
 			Unlock();
 		}

@@ -738,7 +738,7 @@ namespace GpsToolsNET {
                     // The engine is reference counted; it is destroyed only when this release
                     // drops the count to zero, and the field is cleared in either case.
                     if ((m_pEngine.Release()) == 0)
-                        m_pEngine.__dtor();
+                        m_pEngine.Destroy();
                     m_pEngine = null;
                 }
                 // The handle goes only after the engine thread has ended, so no BeginInvoke of

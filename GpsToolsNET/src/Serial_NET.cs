@@ -300,7 +300,7 @@ namespace GpsToolsNET {
 		public void Set() {
 			m_event.Set();
 		}
-		public override void __dtor() {
+		public override void Destroy() {
 			m_event.Close();
 		}
 		[return: MarshalAs(UnmanagedType.U1)]

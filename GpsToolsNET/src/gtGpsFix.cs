@@ -35,7 +35,7 @@ namespace GpsToolsNET
                     m_UTC       = sentence.GetFieldDouble( 1 );
                     m_pDate.AddRef();
                     if ( rmc.Release() == 0 )
-                        rmc.__dtor();
+                        rmc.Destroy();
                     break;
                 case 2:
                     gll = new gtNmeaGLL( sentence , datum_inx );
@@ -46,7 +46,7 @@ namespace GpsToolsNET
                     m_UTC       = sentence.GetFieldDouble( 5 );
                     m_pDate.AddRef();
                     if ( gll.Release() == 0 )
-                        gll.__dtor();
+                        gll.Destroy();
                     break;
                 case 3:
                     gga = new gtNmeaGGA( sentence , datum_inx );
@@ -57,7 +57,7 @@ namespace GpsToolsNET
                     m_UTC       = sentence.GetFieldDouble( 1 );
                     m_pDate.AddRef();
                     if ( gga.Release() == 0 )
-                        gga.__dtor();
+                        gga.Destroy();
                     break;
                 default:
                     m_pPosition = new gtPosition( false );
@@ -75,13 +75,13 @@ namespace GpsToolsNET
             m_pDate.AddRef();
         }
 
-        public override void __dtor()
+        public override void Destroy()
         {
             if ( m_pPosition != null && m_pPosition.Release() == 0 )
-                m_pPosition.__dtor();
+                m_pPosition.Destroy();
             m_pPosition = null ;
             if ( m_pDate != null && m_pDate.Release() == 0 )
-                m_pDate.__dtor();
+                m_pDate.Destroy();
             m_pDate = null ;
         }
 

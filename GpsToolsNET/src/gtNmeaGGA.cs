@@ -21,14 +21,14 @@ namespace GpsToolsNET {
 			m_HDOP = sentence.GetFieldDouble(8);
 		}	// gtNmeaGGA
 
-		public override void __dtor() {
+		public override void Destroy() {
 			if (m_pPosition != null && m_pPosition.Release() == 0)
-				m_pPosition.__dtor();
+				m_pPosition.Destroy();
 			m_pPosition = null;
 			if (m_pDate != null && m_pDate.Release() == 0)
-				m_pDate.__dtor();
+				m_pDate.Destroy();
 			m_pDate = null;
-		}	// __dtor
+		}	// Destroy
 
 		// -------------------------
 		// General functions

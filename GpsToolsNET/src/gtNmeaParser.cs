@@ -32,7 +32,7 @@ namespace GpsToolsNET {
 			gtString str = new gtString(new string(text));
 			gtNmeaSentence sentence = new gtNmeaSentence(str);
 			if (str.Release() == 0)
-				str.__dtor();
+				str.Destroy();
 			return sentence;
 		}	// ReadSentence
 

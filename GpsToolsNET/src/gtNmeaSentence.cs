@@ -20,7 +20,7 @@ namespace GpsToolsNET {
             m_data.AddRef();
         }
 
-        public override void __dtor()
+        public override void Destroy()
         {
             m_cleanup();
         }
@@ -246,7 +246,7 @@ namespace GpsToolsNET {
             if ( m_data != null )
             {
                 if ( m_data.Release() == 0 ) 
-                    m_data.__dtor() ;
+                    m_data.Destroy() ;
                 m_data = null ; 
             }
 
@@ -258,7 +258,7 @@ namespace GpsToolsNET {
                     if ( m_fields[ i ] != null  )
                     {
                         if ( m_fields[ i ].Release() == 0 ) 
-                            m_fields[ i ].__dtor() ;
+                            m_fields[ i ].Destroy() ;
                         m_fields[ i ] = null ; 
                     }
                 }
@@ -268,7 +268,7 @@ namespace GpsToolsNET {
             if ( m_cmd_str != null )
             {
                 if ( m_cmd_str.Release() == 0 ) 
-                    m_cmd_str.__dtor() ;
+                    m_cmd_str.Destroy() ;
                 m_cmd_str = null ; 
             }
 

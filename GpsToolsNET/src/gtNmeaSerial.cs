@@ -60,7 +60,7 @@ namespace GpsToolsNET {
 					p_serial.Close();
 				m_err_num = p_serial.GetErrNum();
 				m_err_desc = p_serial.GetErrDesc();
-				p_serial.__dtor();
+				p_serial.Destroy();
 				return false;
 			}
 
@@ -89,7 +89,7 @@ namespace GpsToolsNET {
 			if (m_pSerial != null) {
 				// Destroyed only when the last reference is released.
 				if (m_pSerial.Release() == 0)
-					m_pSerial.__dtor();
+					m_pSerial.Destroy();
 				m_pSerial = null;
 			}
 
@@ -100,7 +100,7 @@ namespace GpsToolsNET {
 
 			if (pNmeaParser != null) {
 				if (pNmeaParser.Release() == 0)
-					pNmeaParser.__dtor();
+					pNmeaParser.Destroy();
 				pNmeaParser = null;
 			}
 		}	// Close
@@ -210,7 +210,7 @@ namespace GpsToolsNET {
 			Unlock();
 			// Has no timeout: with the port stalled and the queue never emptied, this never
 			// returns.
-			wait_event.__dtor();
+			wait_event.Destroy();
 
 			return true;
 		}	// Flush

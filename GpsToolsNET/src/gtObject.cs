@@ -17,7 +17,7 @@ namespace GpsToolsNET
         }
 
         // override to free what the object owns; called once Release has returned 0
-        public virtual void __dtor()
+        public virtual void Destroy()
         {
 
         }

@@ -92,12 +92,12 @@ namespace GpsToolsNET
             }
         }
 
-        public override void __dtor()
+        public override void Destroy()
         {
             if ( m_pDatumCalc != null )
             {
                 if ( m_pDatumCalc.Release() == 0 )
-                    m_pDatumCalc.__dtor();
+                    m_pDatumCalc.Destroy();
                 m_pDatumCalc = null ;
             }
         }
@@ -800,7 +800,7 @@ namespace GpsToolsNET
                 if (!m_license_valid)
                     m_copy_err( license );
                 if ( license != null && license.Release() == 0 )
-                    license.__dtor() ;
+                    license.Destroy() ;
                 
             }
             return m_license_valid ; 

@@ -153,7 +153,7 @@ namespace AutoTouch.Tests.Gps
             gtString field = sentence.GetField(1);
             gtString command = sentence.GetCmdStr();
             Assert.Equal(0, sentence.Release());
-            sentence.__dtor();
+            sentence.Destroy();
             // The caller's reference is the last one left.
             Assert.Equal(new[] { 0, 0 }, new[] { field.Release(), command.Release() });
         }
