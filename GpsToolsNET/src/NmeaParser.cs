@@ -3,7 +3,6 @@ namespace GpsToolsNET {
     using System;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
-    using Microsoft.VisualC;
 
     #region Delegates:
 

@@ -1,6 +1,5 @@
 namespace GpsToolsNET {
     using System.Runtime.InteropServices;
-    using Microsoft.VisualC;
 
     internal class gtNmeaVTG : gtObject {
         /// <summary>

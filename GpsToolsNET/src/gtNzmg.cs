@@ -1,5 +1,4 @@
 namespace GpsToolsNET {
-    using Microsoft.VisualC;
 
     internal class gtNzmg {
 
