@@ -119,7 +119,6 @@ namespace GpsToolsNET {
 		// -------------------------
 		// NMEA sentence functions
 		// -------------------------
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Build(gtNmeaSentence p_sentence) {
 			Int16 i;
 		

@@ -14,7 +14,6 @@ namespace GpsToolsNET {
 		}
 
 		// Opens the port with reads that wait at most READ_TIMEOUT ms.
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Open(Int16 port) {
 			m_clear_err();
 
@@ -63,7 +62,6 @@ namespace GpsToolsNET {
 		}	// Open
 
 		// 8 data bits, no parity, one stop bit, as NMEA 0183 sends; other settings stay as they are.
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool SetBaudRate(Int32 baud_rate) {
 			m_clear_err();
 
@@ -96,7 +94,6 @@ namespace GpsToolsNET {
 		}	// Read
 
 		// Writes all len bytes; false on an error or when the port takes no more within its timeout.
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Write(sbyte* buf, Int32 len) {
 			m_clear_err();
 
@@ -160,7 +157,6 @@ namespace GpsToolsNET {
 										);
 		}	// WriteFile
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetCommState(
 			Int32 handle,
 			DCB* dcb
@@ -171,7 +167,6 @@ namespace GpsToolsNET {
 			return Module.GetCommStateXP(handle, dcb);
 		}	// GetCommState
 	
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetCommState(
 			Int32 handle,
 			DCB* dcb
@@ -182,7 +177,6 @@ namespace GpsToolsNET {
 			return Module.SetCommStateXP(handle, dcb);
 		}	// SetCommState
 	
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetCommTimeouts(
 			Int32 handle,
 			COMMTIMEOUTS* timeouts
@@ -193,7 +187,6 @@ namespace GpsToolsNET {
 			return Module.GetCommTimeoutsXP(handle, timeouts);
 		}	// GetCommTimeouts
 		
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SetCommTimeouts(
 			Int32 handle,
 			COMMTIMEOUTS* timeouts
@@ -204,7 +197,6 @@ namespace GpsToolsNET {
 			return Module.SetCommTimeoutsXP(handle, timeouts);
 		}	// SetCommTimeouts
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool EscapeCommFunction(
 			Int32 handle,
 			Int32 func
@@ -215,7 +207,6 @@ namespace GpsToolsNET {
 			return Module.EscapeCommFunctionXP(handle, func);
 		}	// EscapeCommFunction
 	
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool PurgeComm(
 			Int32 handle,
 			Int32 flag
@@ -227,7 +218,6 @@ namespace GpsToolsNET {
 			
 		}	// PurgeComm
 		
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool CloseHandle(
 			Int32 handle
 		) {
@@ -303,7 +293,6 @@ namespace GpsToolsNET {
 		public override void Destroy() {
 			m_event.Close();
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool WaitTimeout(Int32 timeout) {
 			// True if signalled within timeout milliseconds, false when the timeout elapses.
 			return m_event.WaitOne(timeout, false);

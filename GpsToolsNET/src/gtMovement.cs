@@ -94,7 +94,6 @@ namespace GpsToolsNET {
 			return m_MagneticVariation;
 		}	// GetMagneticVariation
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool GetValid() {
 			m_clear_err();
 

@@ -33,7 +33,6 @@ namespace GpsToolsNET {
 		// -------------------------
 		// General functions
 		// -------------------------
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool GetValid() {
 			m_clear_err();
 

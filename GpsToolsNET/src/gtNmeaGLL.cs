@@ -35,7 +35,6 @@ namespace GpsToolsNET {
 			return m_pDate;
 		}	// GetUTC
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool GetValid() {
 			m_clear_err();
 

@@ -44,7 +44,6 @@ namespace GpsToolsNET {
 			return m_last_cmd;
 		}	// Run
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool OpenPort(Int16 port, Int32 baud_rate) {
 			m_clear_err();
 
@@ -117,7 +116,6 @@ namespace GpsToolsNET {
 				this.BaudRate = baud_rate;
 		}	// SetBaudrate
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ValidNmea() {
 			m_clear_err();
 
@@ -125,7 +123,6 @@ namespace GpsToolsNET {
 			return (m_conn_timer != 0);
 		}	// ValidNmea
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Write(gtString pString) {
 			m_clear_err();
 
@@ -144,7 +141,6 @@ namespace GpsToolsNET {
 			return written;
 		}	// Write
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Write(sbyte* buf, Int32 len) {
 			m_clear_err();
 
@@ -192,7 +188,6 @@ namespace GpsToolsNET {
 			return true;
 		}	// Write
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Flush() {
 			m_clear_err();
 

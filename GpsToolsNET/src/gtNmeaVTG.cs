@@ -67,7 +67,6 @@ namespace GpsToolsNET {
         /// <summary>
         /// This method will return whether the data came from a valid source.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool GetValid()
         {
             this.m_clear_err();
