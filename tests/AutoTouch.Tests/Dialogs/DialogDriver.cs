@@ -136,6 +136,23 @@ namespace AutoTouch.Tests.Dialogs
 		}
 
 		/// <summary>
+		/// Builds the hub and waits until its splash thread has closed its form and ended, so that no
+		/// second UI thread still paints while the test goes on. A splash form that its thread makes
+		/// only after the hub's Done is closed here.
+		/// </summary>
+		public static ControllingForm StartHub(ATBase main)
+		{
+			ControllingForm hub = new ControllingForm(main);
+			System.Threading.Thread splash = (System.Threading.Thread) typeof(SplashScreen).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			for (int i = 0; splash != null && splash.IsAlive && i < 1000; i++)
+			{
+				SplashScreen.Done();
+				System.Threading.Thread.Sleep(10);
+			}
+			return hub;
+		}
+
+		/// <summary>
 		/// Saves settings where SettingsForm reads them, with its own writer:
 		/// GetAppDataPath() + "\\Settings.xml".
 		/// </summary>

@@ -57,7 +57,7 @@ namespace AutoTouch.Tests.Music
 				+ "\" type=\"MusicForm\" /></pages><Music><Shuffle image=\"" + Path.Combine(_root, "glow.png")
 				+ "\" pos=\"300, 300\" /><HotSpots " + spots + " /></Music></AutoTouchSkin>");
 			DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin, volMusic = 37, volNavigation = 80 });
-			_hub = new ControllingForm(_main);
+			_hub = DialogDriver.StartHub(_main);
 			Assert.True(_hub.Initialised);
 			_hub.SwitchTo("Music");
 			_music = Application.OpenForms.OfType<MusicForm>().Single(f => !f.InvokeRequired);

@@ -74,7 +74,7 @@ namespace AutoTouch.Tests.Navigation
 				string skin = Path.Combine(_root, "Skin.xml");
 				File.WriteAllText(skin, "<AutoTouchSkin />");
 				DialogDriver.SaveSettings(new SettingsData { strSkin = skin, strNightSkin = skin, bSpeaking = voice, bMapRotation = rotate, volNavigation = 80 });
-				_hub = new ControllingForm(_main);
+				_hub = DialogDriver.StartHub(_main);
 				Assert.True(_hub.Initialised);
 			}
 			NavigationForm nav = new NavigationForm();

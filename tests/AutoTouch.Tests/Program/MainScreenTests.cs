@@ -47,7 +47,7 @@ namespace AutoTouch.Tests.Program
 
 		ControllingForm Start()
 		{
-			_hub = new ControllingForm(_main);
+			_hub = DialogDriver.StartHub(_main);
 			Assert.True(_hub.Initialised);
 			return _hub;
 		}
@@ -220,7 +220,7 @@ namespace AutoTouch.Tests.Program
 
 			string report = null;
 			using (DialogDriver.Answer<ErrorReport>(f => { report = f.MessageText; DialogDriver.Press(f, "OK"); }))
-				_hub = new ControllingForm(_main);
+				_hub = DialogDriver.StartHub(_main);
 
 			Assert.False(_hub.Initialised);
 			Assert.StartsWith("Failed to load skin file.", report);
