@@ -254,7 +254,6 @@ namespace AutoTouchDLL
 			_strCurrentAttribute = "";
 			_strWhichMedia = "Playlist";
 
-			IWMPSettings2 _IWMPSettings2 = (IWMPSettings2)axWindowsMediaPlayer.settings;
 			IWMPPlaylistArray arr = axWindowsMediaPlayer.playlistCollection.getAll();
 			// With no playlists the choice dialog is never shown.
 			if ( arr != null && arr.count > 0 )

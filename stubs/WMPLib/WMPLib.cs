@@ -23,10 +23,6 @@ namespace WMPLib
 		void setMode(string bstrMode, bool varfMode);
 	}
 
-	public interface IWMPSettings2 : IWMPSettings
-	{
-	}
-
 	public interface IWMPControls
 	{
 		void play();
@@ -153,7 +149,7 @@ namespace WMPLib
 		public IWMPPlaylist Item(int lIndex) { return _items[lIndex]; }
 	}
 
-	internal class Settings : IWMPSettings2
+	internal class Settings : IWMPSettings
 	{
 		readonly Dictionary<string, bool> _modes = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
