@@ -1,8 +1,8 @@
 // Stand-in for the MapPoint control on this machine, which cannot have the real one: the members
 // the navigation page calls, on a plain spherical earth. Places come from Gazetteer.csv beside
 // this assembly, distances are great-circle distances in the control's units, a route is
-// straight legs between its waypoints, shown whole once calculated, and the map is drawn as a
-// plain background with the route and the pushpins.
+// straight legs between its waypoints, and the map is drawn as a plain background with the
+// route and the pushpins.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -130,17 +130,6 @@ namespace MapPoint
 		internal void Refresh()
 		{
 			Control.Invalidate();
-		}
-
-		// Shows the whole route: centred between its ends, its span across the width.
-		internal void ShowRoute(List<Location> points)
-		{
-			Location start = points[0], end = points[points.Count - 1];
-			_center = new Location(this, (start.Latitude + end.Latitude) / 2, (start.Longitude + end.Longitude) / 2, "Route");
-			_viewKm = MinViewKm;
-			foreach (Location point in points)
-				_viewKm = Math.Max(_viewKm, 2.2 * Distance(_center, point) * (Control.Units == GeoUnits.geoKm ? 1 : KmPerMile));
-			Refresh();
 		}
 
 		// Every place whose name holds all the words typed, in any case and order.
@@ -384,7 +373,7 @@ namespace MapPoint
 			}
 			Directions = new Directions(directions);
 			IsCalculated = true;
-			_map.ShowRoute(points);
+			_map.Refresh();
 			_map.Control.RaiseRouteAfterCalculate(this);
 		}
 
