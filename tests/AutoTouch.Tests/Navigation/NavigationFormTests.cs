@@ -311,7 +311,11 @@ namespace AutoTouch.Tests.Navigation
 			Menu(nav, "Go to address", "PIKE", -1);
 			Fix(nav, 47.6740, -122.1215);   // Redmond, miles away
 			Panel(nav);
-			Assert.Equal(0, Directions(nav)[0].DistanceTo(Map(nav).ActiveMap.GetLocation(47.6740, -122.1215, 0)), 9);
+			MapPoint.Map map = Map(nav).ActiveMap;
+			Location car = map.GetLocation(47.6740, -122.1215, 0);
+			Assert.Equal(0, Directions(nav)[0].DistanceTo(car), 9);
+			// The new route leaves the map on the car.
+			Assert.Equal(0, map.Distance(map.Location, car), 9);
 		}
 
 		[Fact]
